@@ -81,6 +81,12 @@ namespace EZCrypto
 
     }
 
+    [Guid("5C1A8E4D-3F2B-4A7C-9D61-2E8B7F0A4C93")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface CryptoAPI_Events
+    {
+    }
+
     #endregion
 
 	#region RSACrypto Class

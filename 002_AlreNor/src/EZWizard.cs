@@ -208,7 +208,7 @@ namespace AlreNor
 
         protected DialogResult ShowMessageDlg(string msg)
         {
-            return ShowMessageDlg(msg, "ZenroLia", MyMessageMode.MyOkMnssageMode);
+            return ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_ok);
         }
 
         /// <summary>
@@ -493,7 +493,7 @@ namespace AlreNor
                 LocationListItem item = ((LocationListItem) this.LocationList.SelectedItem);
                 msg = msg.Replace("%1", item.Location);
 
-                DialogResult ret = this.ShowMessageDlg(msg, "ZenroLia", MyMessageMode.MyYesNoQuestionMode);
+                DialogResult ret = this.ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesno);
 
                 // Only an explicit No aborts. Any other result from the message box goes on to
                 // remove the location.
@@ -905,7 +905,7 @@ namespace AlreNor
                 theLocationName    = ((String) LocationList.SelectedItem);
                 msg = msg.Replace("%1", theLocationName);
 
-                DialogResult ret = this.ShowMessageDlg(msg, "ZenroLia", MyMessageMode.MyYesNoQuestionMode);
+                DialogResult ret = this.ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesno);
 
                 // Only an explicit No aborts the removal.
                 if (ret == DialogResult.No)
@@ -1251,7 +1251,7 @@ namespace AlreNor
                                 + "adding the hints. Click on 'No' to abort and exit the program.";
                 }
                 
-                if (this.ShowMessageDlg(msg, "ZenroLia", MyMessageMode.MyYesNoQuestionMode) == DialogResult.Yes)
+                if (this.ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesno) == DialogResult.Yes)
                 {
                     return;
                 }

@@ -943,7 +943,7 @@ namespace AlreNor
                     string msg = MultiLanguageData["EZ_Message_22"];
                     if (msg == null || msg == string.Empty) msg = "The selected file is already openned.";
 
-                    ShowMessageDlg(msg, "ZenroLia", MyMessageMode.OkOnly);
+                    ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_ok);
                     return;
                 }
 
@@ -1030,7 +1030,7 @@ namespace AlreNor
                 if (msg == null || msg == string.Empty) msg = "The file: %1 has changed. Update the source file?";
                 msg = msg.Replace("%1", myProcessInfo.item.FileName);
 
-                System.Windows.Forms.DialogResult dlgResult = ShowMessageDlg(msg,"ZenroLia", MyMessageMode.YesNo);
+                System.Windows.Forms.DialogResult dlgResult = ShowMessageDlg(msg,"ZenroLia", MyMessageMode.mode_yesno);
                 if(dlgResult == DialogResult.Yes)
                 {
                     myProcessInfo.item.WriteTime = fi.LastWriteTime;
@@ -1188,7 +1188,7 @@ namespace AlreNor
         /// <returns>The result of user response as in: Yes, No, OK</returns>
         protected DialogResult ShowMessageDlg(string msg)
         {
-            return ShowMessageDlg(msg, "ZenroLia", MyMessageMode.OkOnly);
+            return ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_ok);
         }
 
         /// <summary>
@@ -1300,7 +1300,7 @@ namespace AlreNor
                         if (msg == null || msg == string.Empty) msg = "A folder with the same name [%1] already exists. Replace?";
                         msg = msg.Replace("%1", vfilename);
 
-                        dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.YesNoCancelYesToAll);
+                        dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesyesallnocancel);
                         // No and Cancel both return at once, but callers stop only on Cancel. No
                         // therefore skips the rest of the current list while the enclosing folder
                         // carries on.
@@ -1365,7 +1365,7 @@ namespace AlreNor
                         if (msg == null || msg == string.Empty) msg = "A file with the same name [%1] already exists. Replace?";
                         msg = msg.Replace("%1", vfilename);
 
-                        dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.YesNoCancelYesToAll);
+                        dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesyesallnocancel);
                         if (dlgResult == DialogResult.No || dlgResult == DialogResult.Cancel)
                         {
                             return dlgResult;
@@ -1868,7 +1868,7 @@ namespace AlreNor
                         if (msg == null || msg == string.Empty) msg = "The folder '%1' is not empty. Delete anyways?";
                         msg = msg.Replace("%1", realName);
 
-                        dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.YesNoCancelYesToAll);
+                        dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesyesallnocancel);
                         if (dlgResult == DialogResult.No || dlgResult == DialogResult.Cancel)
                         {
                             // No leaves this folder as it is. Callers stop only on Cancel, so the
@@ -1925,14 +1925,14 @@ namespace AlreNor
             {
                 msg = MultiLanguageData["EZ_Message_28"];
                 if (msg == null || msg == string.Empty) msg = "Are you sure you want to delete this item?";
-                dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.YesNo);
+                dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesno);
             }
             else
             {
                 msg = MultiLanguageData["EZ_Message_29"];
                 if (msg == null || msg == string.Empty) msg = "Are you sure you want to delete these %1 items?";
                 msg = msg.Replace("%1", CryptoStoregeViewList.SelectedItems.Count.ToString());
-                dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.YesNo);
+                dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesno);
             }
 
             // Only an explicit No stops the delete here; per-folder prompts still follow in
@@ -2146,7 +2146,7 @@ namespace AlreNor
                         string msg = MultiLanguageData["EZ_Message_30"];
                         if (msg == null || msg == string.Empty) msg = "Cannot copy %1: The destination folder is the same as the source folder.";
                         msg = msg.Replace("%1", dataObjItem.FileName);
-                        ShowMessageDlg(msg, "ZenroLia", MyMessageMode.OkOnly);
+                        ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_ok);
                         return DialogResult.Cancel;
                     }
 
@@ -2440,14 +2440,14 @@ namespace AlreNor
             {
                 msg = MultiLanguageData["EZ_Message_28"];
                 if (msg == null || msg == string.Empty) msg = "Are you sure you want to delete this item?";
-                dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.YesNo);
+                dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesno);
             }
             else
             {
                 msg = MultiLanguageData["EZ_Message_29"];
                 if (msg == null || msg == string.Empty) msg = "Are you sure you want to delete these %1 items?";
                 msg = msg.Replace("%1", listitemslist.Count.ToString());
-                dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.YesNo);
+                dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesno);
             }
 
             if (dlgResult == DialogResult.No)

@@ -5,7 +5,7 @@ using System.Collections;
 using System.Windows.Forms;
 
 using EZCrypto;
-using DataObjectEx;
+using static Utilities.DataObjectEx;
 
 
 namespace Utilities

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using System.Diagnostics;
-using DataObjectEx;
+using static Utilities.DataObjectEx;
 
 namespace Utilities
 {
