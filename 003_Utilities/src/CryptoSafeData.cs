@@ -609,7 +609,7 @@ namespace Utilities
 
 			for(int i = 0; i < lastHints.Length; i++)
 			{
-				arLastHints.Add(lastHints[i]);
+				arLastHints.Add(lastHints[i].Trim());
 			}
 
 			if ((arHints.Count == 5) && (arLastHints.Count > 3))

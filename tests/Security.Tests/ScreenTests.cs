@@ -10,15 +10,6 @@ namespace Security.Tests
 {
     public class ScreenTests
     {
-        /// <summary>Shows the form modally; a timer runs the action once the form is up.</summary>
-        public static DialogResult ShowDialogAnd(Form form, Action action)
-        {
-            Timer t = new Timer { Interval = 100 };
-            t.Tick += (s, e) => { t.Stop(); action(); };
-            t.Start();
-            return form.ShowDialog();
-        }
-
         [Fact]
         public void MessageBoxShowsTheButtonsOfEachModeAndAnswersForThem()
         {
@@ -38,12 +29,14 @@ namespace Security.Tests
                     bool expectVisible = b < row.answers.Length && row.answers[b] != DialogResult.None;
                     EZMessageBox box = new EZMessageBox { MessageMode = row.mode, Message = "message" };
                     bool visible = false;
-                    DialogResult result = ShowDialogAnd(box, () =>
+                    Action check = WhenOpen<EZMessageBox>(form =>
                     {
-                        Button button = Get<Button>(box, buttons[b]);
+                        Button button = Get<Button>(form, buttons[b]);
                         visible = button.Visible;
-                        if (visible) button.PerformClick(); else box.Close();
+                        if (visible) button.PerformClick(); else form.Close();
                     });
+                    DialogResult result = box.ShowDialog();
+                    check();
                     Assert.True(expectVisible == visible, row.mode + " " + buttons[b]);
                     Assert.Equal(expectVisible ? row.answers[b] : DialogResult.Cancel, result);
                 }
@@ -55,21 +48,25 @@ namespace Security.Tests
         {
             ZenroLiaLogin login = new ZenroLiaLogin { Hints = "a + b + c + d" };
             TextBox box = Get<TextBox>(login, "PasswordTextBox");
-            DialogResult result = ShowDialogAnd(login, () =>
+            Action check = WhenOpen<ZenroLiaLogin>(form =>
             {
                 box.Text = "abcd";
-                Call(login, "PasswordTextBox_KeyDown", box, new KeyEventArgs(Keys.Return));
+                Call(form, "PasswordTextBox_KeyDown", box, new KeyEventArgs(Keys.Return));
             });
+            DialogResult result = login.ShowDialog();
+            check();
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal("abcd", login.Password);
 
             login = new ZenroLiaLogin();
             box = Get<TextBox>(login, "PasswordTextBox");
-            result = ShowDialogAnd(login, () =>
+            check = WhenOpen<ZenroLiaLogin>(form =>
             {
                 box.Text = "typed";
-                Call(login, "PasswordTextBox_KeyDown", box, new KeyEventArgs(Keys.Escape));
+                Call(form, "PasswordTextBox_KeyDown", box, new KeyEventArgs(Keys.Escape));
             });
+            result = login.ShowDialog();
+            check();
             Assert.Equal(DialogResult.Cancel, result);
             Assert.Equal("", login.Password);
         }

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -32,6 +34,59 @@ namespace Security.Tests
                 }
             }
             throw new MissingMethodException(method);
+        }
+
+        public static object CallStatic(Type type, string method, params object[] args)
+        {
+            try { return type.GetMethod(method, All).Invoke(null, args); }
+            catch (TargetInvocationException e) { throw e.InnerException; }
+        }
+
+        /// <summary>
+        /// Runs the action on the first visible form of type T that is ready; arm it before the
+        /// call that opens the form, and call the returned check after. The action runs inside
+        /// that form's modal loop; if it throws, the form is closed and the check rethrows.
+        /// </summary>
+        public static Action WhenOpen<T>(Action<T> action, Func<T, bool> ready = null) where T : Form
+        {
+            Exception failure = null;
+            bool ran = false;
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (ready == null || ready(f)));
+                if (form == null) return;
+                t.Stop();
+                ran = true;
+                try { action(form); }
+                catch (Exception ex) { failure = ex; form.Close(); }
+            };
+            t.Start();
+            return () =>
+            {
+                t.Stop();
+                if (failure != null) throw new Exception("in " + typeof(T).Name, failure);
+                if (!ran) throw new Exception(typeof(T).Name + " did not open");
+            };
+        }
+
+        /// <summary>The wizard is ready once its start timer has filled in the instruction.</summary>
+        public static bool WizardReady(AlreNor.EZWizard wizard)
+        {
+            string text = Get<Label>(wizard, "InstructionLabel").Text;
+            return text != "" && text != "instruction";
+        }
+
+        /// <summary>Answers the next message box with the named button; the result gives its message.</summary>
+        public static Func<string> Answer(string button)
+        {
+            string message = null;
+            Action check = WhenOpen<Utilities.EZMessageBox>(box =>
+            {
+                message = box.Message;
+                Get<Button>(box, button).PerformClick();
+            });
+            return () => { check(); return message; };
         }
 
         public static T Get<T>(object target, string field)
