@@ -725,7 +725,7 @@ namespace AlreNor
             foreach (string folder in folders)
             {
                 fileName = folder;
-                index = folder.LastIndexOf("\\");
+                index = folder.LastIndexOfAny(new char[] { '\\', '/' });
                 if (index >= 0)
                 {
                     fileName = folder.Substring(index + 1);
@@ -755,7 +755,7 @@ namespace AlreNor
             foreach (string file in files)
             {
                 fileName = file;
-                index = file.LastIndexOf("\\");
+                index = file.LastIndexOfAny(new char[] { '\\', '/' });
                 if (index >= 0)
                 {
                     fileName = file.Substring(index + 1);
@@ -817,7 +817,7 @@ namespace AlreNor
             foreach (string folder in folders)
             {
                 fileName = folder;
-                index = folder.LastIndexOf("\\");
+                index = folder.LastIndexOfAny(new char[] { '\\', '/' });
                 if (index >= 0)
                 {
                     fileName = folder.Substring(index + 1);
@@ -833,7 +833,7 @@ namespace AlreNor
             foreach (string file in files)
             {
                 fileName = file;
-                index = file.LastIndexOf("\\");
+                index = file.LastIndexOfAny(new char[] { '\\', '/' });
                 if (index >= 0)
                 {
                     fileName = file.Substring(index + 1);
@@ -850,7 +850,7 @@ namespace AlreNor
         {
             // Up removes the last segment: "H1\\H2" becomes "H1", and "H1" becomes "" (the root),
             // where Up is disabled.
-            int i = ParentFolder.LastIndexOf("\\");
+            int i = ParentFolder.LastIndexOfAny(new char[] { '\\', '/' });
             if (i >= 0)
             {
                 ParentFolder = ParentFolder.Substring(0, i);
@@ -1270,7 +1270,7 @@ namespace AlreNor
             foreach (string file in filePaths)
             {
                 string vfilename = file;
-                int pos = file.LastIndexOf("\\");
+                int pos = file.LastIndexOfAny(new char[] { '\\', '/' });
                 if (pos >= 0)
                 {
                     vfilename = file.Substring(pos + 1);
@@ -1499,7 +1499,7 @@ namespace AlreNor
                         // Only top-level entries are passed on. A file whose FileName holds a
                         // backslash lies inside a selected folder and is copied when
                         // AddInternalFiles recurses through that folder.
-                        pos = dataObjItem.FileName.LastIndexOf("\\");
+                        pos = dataObjItem.FileName.LastIndexOfAny(new char[] { '\\', '/' });
                         if (pos < 0)
                         {
                             plist.Add(dataObjItem.SourceFileName);
@@ -1535,7 +1535,7 @@ namespace AlreNor
                 if(folder == ezCryptoExecIconsFolderPath || folder == ezCryptoTempFolderPath)
                     continue;
                 hashName = folder;
-                index = folder.LastIndexOf("\\");
+                index = folder.LastIndexOfAny(new char[] { '\\', '/' });
                 if (index >= 0)
                 {
                     hashName = folder.Substring(index + 1);
@@ -1552,7 +1552,7 @@ namespace AlreNor
             foreach (string file in files)
             {
                 hashName = file;
-                index = file.LastIndexOf("\\");
+                index = file.LastIndexOfAny(new char[] { '\\', '/' });
                 if (index >= 0)
                 {
                     hashName = file.Substring(index + 1);
@@ -1590,7 +1590,7 @@ namespace AlreNor
                 if (folder == ezCryptoExecIconsFolderPath || folder == ezCryptoTempFolderPath)
                     continue;
                 hashName = folder;
-                index = folder.LastIndexOf("\\");
+                index = folder.LastIndexOfAny(new char[] { '\\', '/' });
                 if (index >= 0)
                 {
                     hashName = folder.Substring(index + 1);
@@ -1607,7 +1607,7 @@ namespace AlreNor
             foreach (string file in files)
             {
                 hashName = file;
-                index = file.LastIndexOf("\\");
+                index = file.LastIndexOfAny(new char[] { '\\', '/' });
                 if (index >= 0)
                 {
                     hashName = file.Substring(index + 1);
@@ -1842,7 +1842,7 @@ namespace AlreNor
         private DialogResult DeleteCryptoStorageItems(string innerpath)
         {
             string filename = innerpath;
-            int pos = innerpath.LastIndexOf("\\");
+            int pos = innerpath.LastIndexOfAny(new char[] { '\\', '/' });
             if(pos >= 0)
             {
                 filename = innerpath.Substring(pos+1);
@@ -2072,7 +2072,7 @@ namespace AlreNor
                     }
                     else
                     {
-                        pos = dataObjItem.FileName.LastIndexOf("\\");
+                        pos = dataObjItem.FileName.LastIndexOfAny(new char[] { '\\', '/' });
                         if (pos < 0)
                         {
                             plist.Add(dataObjItem.SourceFileName);
@@ -2092,7 +2092,7 @@ namespace AlreNor
             foreach (string file in filePaths)
             {
                 string vfilename = file;
-                int pos = file.LastIndexOf("\\");
+                int pos = file.LastIndexOfAny(new char[] { '\\', '/' });
                 if (pos >= 0)
                 {
                     vfilename = file.Substring(pos + 1);
@@ -2222,7 +2222,7 @@ namespace AlreNor
             // remaining hash segment into its visible name. With parent P and innerpath P\\H1\\H2,
             // where H1 is named "Photos", the result is "Photos". With an empty parent, the
             // directory part is returned untranslated.
-            int index = innerpath.LastIndexOf("\\");
+            int index = innerpath.LastIndexOfAny(new char[] { '\\', '/' });
             if (index >= 0)
             {
                 innerpath = innerpath.Substring(0, index);
@@ -2240,10 +2240,10 @@ namespace AlreNor
             }
             if (innerpath.Length > 0)
             {
-                if (innerpath[0] == '\\')
+                if (innerpath[0] == '\\' || innerpath[0] == '/')
                     innerpath = innerpath.Substring(1);
             }
-            string[] innerstr = innerpath.Split(new char[] { '\\' });
+            string[] innerstr = innerpath.Split(new char[] { '\\', '/' });
             string innerfilename = "";
             for (int i = 0; i < innerstr.Length; i++)
             {
@@ -2270,7 +2270,7 @@ namespace AlreNor
  
             DataObjectEx.DataObjectItem dataObjItem;
             string filename = innerpath;
-            int index = innerpath.LastIndexOf("\\");
+            int index = innerpath.LastIndexOfAny(new char[] { '\\', '/' });
             if (index >= 0)
             {
                 filename = innerpath.Substring(index + 1);

@@ -42,7 +42,7 @@ namespace Utilities
             mCryptoSafe = cryptoSafe;
         }
 
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         public struct FILEDESCRIPTOR
         {
             public uint dwFlags;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -77,16 +78,26 @@ namespace Security.Tests
             return text != "" && text != "instruction";
         }
 
-        /// <summary>Answers the next message box with the named button; the result gives its message.</summary>
-        public static Func<string> Answer(string button)
+        /// <summary>
+        /// Answers the next message boxes, one after the other, with the named buttons; the result
+        /// gives their messages joined by "|".
+        /// </summary>
+        public static Func<string> Answer(params string[] buttons)
         {
-            string message = null;
-            Action check = WhenOpen<Utilities.EZMessageBox>(box =>
+            List<string> messages = new List<string>();
+            Utilities.EZMessageBox last = null;
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
             {
-                message = box.Message;
-                Get<Button>(box, button).PerformClick();
-            });
-            return () => { check(); return message; };
+                Utilities.EZMessageBox box = Application.OpenForms.OfType<Utilities.EZMessageBox>().FirstOrDefault(f => f.Visible && f != last);
+                if (box == null) return;
+                last = box;
+                messages.Add(box.Message);
+                if (messages.Count == buttons.Length) t.Stop();
+                Get<Button>(box, buttons[messages.Count - 1]).PerformClick();
+            };
+            t.Start();
+            return () => { t.Stop(); return string.Join("|", messages); };
         }
 
         public static T Get<T>(object target, string field)
