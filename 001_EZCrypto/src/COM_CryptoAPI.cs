@@ -396,7 +396,7 @@ namespace EZCrypto
 				byte[] byts = EZCryptoAPI.Base64Decode(s);
 
 				RijndaelCrypto r = new RijndaelCrypto();
-				byts = r.Decrypt(byts, EZCryptoAPI.StringToByte("SETTINGS_KEY_PLACEHOLDER"));
+				byts = r.Decrypt(byts, EZCryptoAPI.StringToByte("YOUR_ENCRYPTION_KEY"));
 				s = EZCryptoAPI.ByteToString(byts);
 
 				TextReader tr = new StringReader(s);

@@ -207,6 +207,8 @@ namespace Utilities
                 RijndaelCrypto ezCrypto = new RijndaelCrypto();
 
                 buffer = ezCrypto.Decrypt(buffer, EZCryptoAPI.StringToByte("YOUR_ENCRYPTION_KEY"));
+                if (buffer == null)
+                    throw new Exception();
                 string xml = EZCryptoAPI.ByteToString(buffer);
 
                 TextReader tr = new StringReader(xml);
