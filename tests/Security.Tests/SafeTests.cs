@@ -141,6 +141,17 @@ namespace Security.Tests
             check();
         }
 
+        /// <summary>Goes to the list step, picks the name and says Yes to the confirmation.</summary>
+        static void PickAndConfirm(EZWizard wiz, Button next, string name)
+        {
+            next.PerformClick();
+            ComboBox list = Get<ComboBox>(wiz, "LocationList");
+            list.SelectedIndex = list.FindStringExact(name);
+            Func<string> confirm = Answer("Button1");
+            next.PerformClick();
+            confirm();
+        }
+
         static CryptoSafeData Reopen(CryptoSafeData safe, string safePath)
         {
             CryptoSafeData opened = new CryptoSafeData();
@@ -198,15 +209,7 @@ namespace Security.Tests
             item = (LocationListItem)Reopen(safe, safePath).LocationPasswordList()["web"];
             Assert.Equal(new[] { "you", "secret", "note" }, new[] { item.Id, item.Password, item.Note1 });
 
-            RunWizard("PasswordWizard", safe, safePath, "RemovePassword", (wiz, next) =>
-            {
-                next.PerformClick();
-                ComboBox list = Get<ComboBox>(wiz, "LocationList");
-                list.SelectedIndex = list.FindStringExact("web");
-                Func<string> confirm = Answer("Button1");
-                next.PerformClick();
-                confirm();
-            });
+            RunWizard("PasswordWizard", safe, safePath, "RemovePassword", (wiz, next) => PickAndConfirm(wiz, next, "web"));
             Assert.Empty(Reopen(safe, safePath).LocationPasswordList());
         }
 
@@ -233,15 +236,7 @@ namespace Security.Tests
             Assert.StartsWith("Hint{cat} already exists.", refused());
             Assert.Equal("pmoon", Reopen(safe, safePath).GetHintPassword("moon"));
 
-            RunWizard("HintWizard", safe, safePath, "RemoveHintFunction", (wiz, next) =>
-            {
-                next.PerformClick();
-                ComboBox list = Get<ComboBox>(wiz, "LocationList");
-                list.SelectedIndex = list.FindStringExact("cat");
-                Func<string> confirm = Answer("Button1");
-                next.PerformClick();
-                confirm();
-            });
+            RunWizard("HintWizard", safe, safePath, "RemoveHintFunction", (wiz, next) => PickAndConfirm(wiz, next, "cat"));
             Assert.False(Reopen(safe, safePath).HintExists("cat"));
 
             string[] hashed = null, plain = null;
