@@ -14,7 +14,7 @@ namespace Security.Tests
 {
     public class SafeTests
     {
-        static readonly Type Program = typeof(VirtualFolder).Assembly.GetType("AlreNor.Program");
+        public static readonly Type Program = typeof(VirtualFolder).Assembly.GetType("AlreNor.Program");
         static readonly string[] Hints = { "cat", "dog", "sun", "sea", "sky" };
 
         /// <summary>A saved safe with the five hints, hint password "p" + hint.</summary>

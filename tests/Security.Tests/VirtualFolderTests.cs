@@ -23,8 +23,7 @@ namespace Security.Tests
         {
             string safePath;
             CryptoSafeData safe = SafeTests.NewSafe(out safePath);
-            Type program = typeof(VirtualFolder).Assembly.GetType("AlreNor.Program");
-            folder = (VirtualFolder)CallStatic(program, "CreateVirtualFolder", safe, new MultiLanguage(), safePath);
+            folder = (VirtualFolder)CallStatic(SafeTests.Program, "CreateVirtualFolder", safe, new MultiLanguage(), safePath);
             folder.Show();
             folder.RefreshCryptoView();
             list = Get<ListView>(folder, "CryptoStoregeViewList");
