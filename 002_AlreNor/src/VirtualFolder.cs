@@ -689,7 +689,8 @@ namespace AlreNor
             // Paste is offered for a file list from Explorer, or for the descriptor format that
             // this window's own copy announces.
             System.Windows.Forms.DataObject itemDataObject = (DataObject)Clipboard.GetDataObject();
-            string[] formats = itemDataObject.GetFormats();
+            // An empty clipboard gives no data object, and so no format to paste.
+            string[] formats = itemDataObject == null ? new string[0] : itemDataObject.GetFormats();
             for (i = 0; i < formats.Length; i++)
             {
                 if (formats[i] == DataFormats.FileDrop || formats[i] == "FileGroupDescriptorW")
@@ -1292,9 +1293,10 @@ namespace AlreNor
                 string msg = "";
                 if (System.IO.Directory.Exists(file))
                 {
+                    bool folderExists = FileExists(vfilename, parentPath);
                     // After "Yes to all", an existing folder with the same name is not asked about
                     // again.
-                    if (!YesToAll && FileExists(vfilename, parentPath))
+                    if (!YesToAll && folderExists)
                     {
                         msg = MultiLanguageData["EZ_Message_24"];
                         if (msg == null || msg == string.Empty) msg = "A folder with the same name [%1] already exists. Replace?";
@@ -1311,6 +1313,11 @@ namespace AlreNor
                         // The message box reports "Yes to all" as DialogResult.Ignore. From then
                         // on, YesToAll suppresses the remaining replace prompts of this operation.
                         YesToAll = (dlgResult == DialogResult.Ignore);
+                    }
+                    if (folderExists)
+                    {
+                        // Replacing keeps the existing folder's hash name, so its contents go into it.
+                        filename = GetFileDataObjectItem(vfilename, parentPath).HashName;
                     }
                     else
                     {
@@ -1825,7 +1832,8 @@ namespace AlreNor
                 MainMenuEditCopyItem.Enabled = true;
             }
             System.Windows.Forms.DataObject itemDataObject = (DataObject)Clipboard.GetDataObject();
-            string[] formats = itemDataObject.GetFormats();
+            // An empty clipboard gives no data object, and so no format to paste.
+            string[] formats = itemDataObject == null ? new string[0] : itemDataObject.GetFormats();
             for (int i = 0; i < formats.Length; i++)
             {
                 if (formats[i] == DataFormats.FileDrop || formats[i] == "FileGroupDescriptorW")

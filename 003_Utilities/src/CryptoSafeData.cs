@@ -337,7 +337,7 @@ namespace Utilities
 				sXml = EZCryptoAPI.ByteToString(btTemp);
 				TextReader tr = (TextReader) new StringReader(sXml);
 
-				mCryptoStorageDataSet = new DataSet("CryptoStorageDataset");
+				mCryptoStorageDataSet = GetCryptoStorageDataset();
 				mCryptoStorageDataSet.ReadXml(tr);
 			}
 			catch (System.Exception)

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -226,6 +227,50 @@ namespace Security.Tests
             safe.LoadCryptoStorageDataSet(folder.ezCryptoStorageFileNamePath);
             Assert.Equal("a.txt", safe.GetCryptoStorageFileName(hash));
             Assert.Equal(1500, safe.GetCryptoFileProperty(hash).FileSize);
+        }
+
+        [Fact]
+        public void DropAfterAnEmptyStorageListWasSavedAndLoaded()
+        {
+            CryptoSafeData safe = folder.mCryptoSafe;
+            string path = Path.Combine(TempDir(), "CryptoStorage.xml");
+            safe.LoadCryptoStorageDataSet(path);
+            safe.SaveCryptoStorageDataSet(path);
+            safe.LoadCryptoStorageDataSet(path);
+
+            File.WriteAllText(Path.Combine(source, "e.txt"), "e");
+            Drop(Files("e.txt"), null);
+            Assert.Equal("e.txt", safe.GetCryptoStorageFileName(Tag("e.txt").HashName));
+        }
+
+        [Fact]
+        public void ReplacingAFolderAddsItsNewFileToTheExistingFolder()
+        {
+            File.WriteAllText(Path.Combine(source, "docs", "d.txt"), "d");
+            Func<string> asked = Answer("Button1", "Button1");
+            Drop(Files("docs"), null);
+            Assert.Equal("A folder with the same name [docs] already exists. Replace?|A file with the same name [b.txt] already exists. Replace?", asked());
+            Assert.Equal(new[] { "a.txt;2 KB;", "c.txt;1 KB;", "docs;;File Folder" }, Rows());
+
+            Select("docs");
+            Call(folder, "CryptoStoregeViewList_DoubleClick", list, EventArgs.Empty);
+            Assert.Equal(new[] { "b.txt;1 KB;", "d.txt;1 KB;" }, Rows());
+            Assert.Equal("d", Stored("d.txt"));
+        }
+
+        [Fact]
+        public void MenusOpenWithAnEmptyClipboardAndLeavePasteDisabled()
+        {
+            Clipboard.Clear();
+            Select("a.txt");
+            Call(folder, "MyContextMenu_Opening", null, new CancelEventArgs());
+            Assert.True(Get<ToolStripMenuItem>(folder, "copyToolStripMenuItem").Enabled);
+            Assert.True(Get<ToolStripMenuItem>(folder, "deleteToolStripMenuItem").Enabled);
+            Assert.False(Get<ToolStripMenuItem>(folder, "pasteToolStripMenuItem").Enabled);
+
+            Call(folder, "MainMenuEditItem_DropDownOpening", null, EventArgs.Empty);
+            Assert.True(Get<ToolStripMenuItem>(folder, "MainMenuEditCopyItem").Enabled);
+            Assert.False(Get<ToolStripMenuItem>(folder, "MainMenuEditPasteItem").Enabled);
         }
     }
 }
