@@ -127,7 +127,7 @@ namespace EZCrypto
 
                 sKey.SetValue("hints", hints);
                 sKey.SetValue("cipher", cipher);
-                sKey.SetValue("testpass", hintPassword);
+                sKey.SetValue("testpass", EZCryptoAPI.HashToHexString(EZCryptoAPI.SHA256Hash(hintPassword)));
             }
             catch (Exception e)
             {
@@ -788,7 +788,7 @@ namespace EZCrypto
             {
                 sourseFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
 
-                using (GZipStream compressionStream = new GZipStream(memory, CompressionMode.Compress))
+                using (GZipStream compressionStream = new GZipStream(memory, CompressionMode.Compress, true))
                 {
                     byte[] buffer = new byte[4096];
                     int read;

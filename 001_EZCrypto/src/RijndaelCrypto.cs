@@ -70,6 +70,8 @@ namespace EZCrypto
         public bool DecryptFile(string srcName, string dstName, string password)
         {
             bool success = true;
+            FileStream fsInput = null;
+            FileStream fsOutput = null;
 
             try
             {
@@ -84,8 +86,8 @@ namespace EZCrypto
                 objRijndael.Key = Key;
                 objRijndael.IV = IV;
 
-                FileStream fsInput = File.Open(srcName, FileMode.Open, FileAccess.Read);
-                FileStream fsOutput = File.Open(dstName, FileMode.Create, FileAccess.Write);
+                fsInput = File.Open(srcName, FileMode.Open, FileAccess.Read);
+                fsOutput = File.Open(dstName, FileMode.Create, FileAccess.Write);
 
                 ICryptoTransform cryproTransform = objRijndael.CreateDecryptor();
                 CryptoStream cryptoStream = new CryptoStream(fsOutput, cryproTransform, CryptoStreamMode.Write);
@@ -94,13 +96,16 @@ namespace EZCrypto
                 cryptoStream.Write(binaryReader.ReadBytes((int)fsInput.Length), 0, (int)fsInput.Length);
                 cryptoStream.FlushFinalBlock();
                 cryptoStream.Close();
-
-                fsInput.Close();
-                fsOutput.Close();
             }
             catch (Exception e)
             {
                 success = false;
+            }
+            finally
+            {
+                if (fsInput != null) fsInput.Close();
+                if (fsOutput != null) fsOutput.Close();
+                if (!success && fsOutput != null) File.Delete(dstName);
             }
 
             return success;
@@ -121,6 +126,7 @@ namespace EZCrypto
                 bytes = r.Decrypt(bytes, EZCryptoAPI.StringToByte(password));
 
                 memory.Write(bytes, 0, bytes.Length);
+                memory.Position = 0;
             }
             catch (Exception e)
             {
@@ -140,6 +146,7 @@ namespace EZCrypto
         public bool EncryptMemoryStreamToFile(MemoryStream memory, string dstName, string password)
         {
             bool success = true;
+            FileStream fsOutput = null;
 
             try
             {
@@ -154,7 +161,7 @@ namespace EZCrypto
                 objRijndael.Key = Key;
                 objRijndael.IV = IV;
 
-                FileStream fsOutput = File.Open(dstName, FileMode.Create, FileAccess.Write);
+                fsOutput = File.Open(dstName, FileMode.Create, FileAccess.Write);
 
                 ICryptoTransform cryproTransform = objRijndael.CreateEncryptor();
                 CryptoStream cryptoStream = new CryptoStream(fsOutput, cryproTransform, CryptoStreamMode.Write);
@@ -163,12 +170,14 @@ namespace EZCrypto
                 cryptoStream.Write(bytes, 0, bytes.Length);
                 cryptoStream.FlushFinalBlock();
                 cryptoStream.Close();
-
-                fsOutput.Close();
             }
             catch (Exception e)
             {
                 success = false;
+            }
+            finally
+            {
+                if (fsOutput != null) fsOutput.Close();
             }
 
             return success;
@@ -184,6 +193,8 @@ namespace EZCrypto
         public bool EncryptFile(string srcName, string dstName, string password)
         {
             bool success = true;
+            FileStream fsInput = null;
+            FileStream fsOutput = null;
 
             try
             {
@@ -198,8 +209,8 @@ namespace EZCrypto
                 objRijndael.Key = Key;
                 objRijndael.IV = IV;
 
-                FileStream fsInput = File.Open(srcName, FileMode.Open, FileAccess.Read);
-                FileStream fsOutput = File.Open(dstName, FileMode.Create, FileAccess.Write);
+                fsInput = File.Open(srcName, FileMode.Open, FileAccess.Read);
+                fsOutput = File.Open(dstName, FileMode.Create, FileAccess.Write);
 
                 ICryptoTransform cryproTransform = objRijndael.CreateEncryptor();
                 CryptoStream cryptoStream = new CryptoStream(fsOutput, cryproTransform, CryptoStreamMode.Write);
@@ -208,13 +219,15 @@ namespace EZCrypto
                 cryptoStream.Write(binaryReader.ReadBytes((int)fsInput.Length), 0, (int)fsInput.Length);
                 cryptoStream.FlushFinalBlock();
                 cryptoStream.Close();
-
-                fsInput.Close();
-                fsOutput.Close();
             }
             catch (Exception e)
             {
                 success = false;
+            }
+            finally
+            {
+                if (fsInput != null) fsInput.Close();
+                if (fsOutput != null) fsOutput.Close();
             }
 
             return success;

@@ -52,6 +52,9 @@ namespace Security.Tests
             Assert.True(r.DecryptFile(enc, dec, "pw"));
             Assert.Equal(data, File.ReadAllBytes(dec));
 
+            // A wrong password leaves no partial output and no file open: enc is written again below.
+            Assert.False(r.DecryptFile(enc, dec, "wrong"));
+            Assert.False(File.Exists(dec));
             Assert.True(r.EncryptMemoryStreamToFile(new MemoryStream(data), enc, "pw"));
             Assert.Equal(data, RijndaelCrypto.DecryptFileToMemoryStream(enc, "pw").ToArray());
         }
@@ -66,9 +69,8 @@ namespace Security.Tests
             Assert.True(EZCryptoAPI.GZipDecompressFile(gz, back));
             Assert.Equal(File.ReadAllText(src), File.ReadAllText(back));
 
-            // The compressed stream comes back closed; its callers read it with ToArray.
             MemoryStream ms = EZCryptoAPI.GZipCompressFileToMemory(src);
-            Assert.True(EZCryptoAPI.GZipDecompressMemoryToFile(new MemoryStream(ms.ToArray()), back));
+            Assert.True(EZCryptoAPI.GZipDecompressMemoryToFile(ms, back));
             Assert.Equal(File.ReadAllText(src), File.ReadAllText(back));
 
             Assert.False(EZCryptoAPI.GZipDecompressFile(src, back));

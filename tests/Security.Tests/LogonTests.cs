@@ -53,6 +53,7 @@ namespace Security.Tests
             Assert.Equal(1, GinaUserInfo(api, Password(challenge), out user, out password));
             Assert.Equal("alice", user);
             Assert.Equal("s3cret", password);
+            Assert.NotEqual(Password(challenge), Registry.LocalMachine.OpenSubKey(@"Software\ZenroLiaLogon").GetValue("testpass"));
 
             string next = GinaHints(api);
             Assert.DoesNotContain(shown[0], next.Split(new[] { " + " }, StringSplitOptions.None));
