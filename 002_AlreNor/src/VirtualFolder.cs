@@ -47,7 +47,7 @@ namespace AlreNor
         public struct SHFILEINFO
         {
             public IntPtr hIcon;
-            public IntPtr iIcon;
+            public int iIcon;
             public uint dwAttributes;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
             public string szDisplayName;
@@ -958,6 +958,8 @@ namespace AlreNor
                 // Exited is raised only when EnableRaisingEvents is set. Without it a changed copy
                 // would never be stored back or scrubbed.
                 myProcess.EnableRaisingEvents = true;
+                // Exited is raised on this window's thread, after the map entry below is set.
+                myProcess.SynchronizingObject = this;
                 myProcess.Exited += new EventHandler(myProcess_Exited);
                 myProcess.Start();
                 MyProcessInfo myProcessInfo = new MyProcessInfo();
@@ -1277,11 +1279,11 @@ namespace AlreNor
                     vfilename = file.Substring(pos + 1);
                 }
 
-                // The stored name is the hex of an HMAC over the current tick count and the
-                // lowercased visible name. Adding the same name twice therefore gives two
-                // different stored names, and the name on disk does not show the visible one.
+                // The stored name is the hex of an HMAC over the current tick count with the parent
+                // path, and the lowercased visible name. Adding the same name twice therefore gives
+                // two different stored names, and the name on disk does not show the visible one.
                 // mCryptoSafe keeps the mapping from stored name back to the record.
-                byte[] hash = EZCryptoAPI.SHA1HMAC(DateTime.Now.Ticks.ToString(), vfilename.ToLower());
+                byte[] hash = EZCryptoAPI.SHA1HMAC(DateTime.Now.Ticks.ToString() + parentPath, vfilename.ToLower());
                 string filename = EZCryptoAPI.HashToHexString(hash);
 
                 //compute the folder path
@@ -1451,8 +1453,8 @@ namespace AlreNor
         private void listView1_DragDrop(object sender, DragEventArgs e)
         {
             //Use the target pointer position to compute the 'cut or paste' path
-            string parent = "";
-            // Dropping onto a folder item targets that folder, and dropping onto empty space
+            string parent = ParentFolder;
+            // Dropping onto a folder item targets that folder, and dropping anywhere else
             // targets the folder in view. The drop point arrives in screen coordinates and is
             // converted to the list's coordinates first.
             Point p = CryptoStoregeViewList.PointToClient(new Point(e.X, e.Y));
@@ -1499,7 +1501,9 @@ namespace AlreNor
                     dataObjItem = SelectedDataObjectItems[i];
                     if (dataObjItem.FileAttributes == SHGFI_USEFILEATTRIBUTES)
                     {
-                        plist.Add(dataObjItem.SourceFileName);
+                        // A nested folder is copied when AddInternalFiles recurses through its parent.
+                        if (dataObjItem.FileName.IndexOfAny(new char[] { '\\', '/' }) < 0)
+                            plist.Add(dataObjItem.SourceFileName);
                     }
                     else
                     {
@@ -1673,6 +1677,7 @@ namespace AlreNor
                     msg = MultiLanguageData["EZ_Message_26"];
                     if (msg == null || msg == string.Empty) msg = "Error: a file with the name you specified already exists.\r\nSpecify antoher name.";
                     ShowMessageDlg(msg);
+                    e.CancelEdit = true;
                     return;
                 }
 
@@ -1684,6 +1689,7 @@ namespace AlreNor
             }
             catch (Exception)
             {
+                e.CancelEdit = true;
             }
         }
 
@@ -1895,12 +1901,18 @@ namespace AlreNor
                 }
 
                 //Delete all subdirectories of this directory path
+                DialogResult kept = DialogResult.OK;
                 foreach (string directory in directories)
                 {
                     dlgResult = DeleteCryptoStorageItems(directory);
                     if (dlgResult == DialogResult.Cancel)
                         return dlgResult;
+                    if (dlgResult == DialogResult.No)
+                        kept = dlgResult;
                 }
+                // A subfolder the user kept keeps this folder as well.
+                if (kept == DialogResult.No)
+                    return kept;
 
                 System.IO.Directory.Delete(innerpath);
                 mCryptoSafe.RemoveCryptoStorageFileName(filename);
@@ -2019,7 +2031,7 @@ namespace AlreNor
         private void pasteToolStripMenuItem_Click(object sender, EventArgs e)
         {
             ListViewItem lvi = null;
-            string destpath = "";
+            string destpath = ParentFolder;
             ListViewHitTestInfo LVlvi = CryptoStoregeViewList.HitTest(ContextMenuMouseClicked);
             if (LVlvi != null)
             {
@@ -2053,6 +2065,8 @@ namespace AlreNor
         /// <param name="parent">The input path</param>
         private void PasteItemsFromClipboard(string parent)
         {
+            // As for a drop, a "Yes to all" from an earlier operation does not carry over.
+            YesToAll = false;
             System.Windows.Forms.DataObject itemDataObject = (DataObject)Clipboard.GetDataObject();
             if (itemDataObject.GetDataPresent(DataFormats.FileDrop))
             {
@@ -2076,7 +2090,9 @@ namespace AlreNor
                     dataObjItem = SelectedDataObjectItems[i];
                     if (dataObjItem.FileAttributes == SHGFI_USEFILEATTRIBUTES)
                     {
-                        plist.Add(dataObjItem.SourceFileName);
+                        // A nested folder is copied when AddInternalFiles recurses through its parent.
+                        if (dataObjItem.FileName.IndexOfAny(new char[] { '\\', '/' }) < 0)
+                            plist.Add(dataObjItem.SourceFileName);
                     }
                     else
                     {
@@ -2403,6 +2419,8 @@ namespace AlreNor
             
             // Initiate drag drop
             CryptoStoregeViewList.DoDragDrop(ezDragDrop, DragDropEffects.Copy);
+            // The drag loop takes the mouse up, so the flag is cleared when the drag ends.
+            InternalDragDrop = false;
         }
 
         /// <summary>

@@ -58,6 +58,14 @@ namespace Security.Tests
             Call(folder, "listView1_DragDrop", list, new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy));
         }
 
+        /// <summary>Drops tree, which holds sub\x.txt.</summary>
+        void DropTree()
+        {
+            Directory.CreateDirectory(Path.Combine(source, "tree", "sub"));
+            File.WriteAllText(Path.Combine(source, "tree", "sub", "x.txt"), "x");
+            Drop(Files("tree"), null);
+        }
+
         ListViewItem Item(string name)
         {
             return list.Items.Cast<ListViewItem>().First(i => i.Text == name);
@@ -106,6 +114,14 @@ namespace Security.Tests
             Assert.Equal("new a", Stored("a.txt"));
             Assert.Equal("new c", Stored("c.txt"));
             Assert.Equal(3, list.Items.Count);
+
+            // A paste asks again after that "Yes to all".
+            File.WriteAllText(Path.Combine(source, "a.txt"), "pasted a");
+            Clipboard.SetDataObject(Files("a.txt"));
+            asked = Answer("Button3");
+            Call(folder, "PasteItemsFromClipboard", "");
+            Assert.Equal("A file with the same name [a.txt] already exists. Replace?", asked());
+            Assert.Equal("new a", Stored("a.txt"));
         }
 
         [Fact]
@@ -117,6 +133,9 @@ namespace Security.Tests
             Assert.True(Get<ToolStripMenuItem>(folder, "MainMenuViewUpItem").Enabled);
             Assert.Equal(new[] { "b.txt;1 KB;" }, Rows());
             Assert.Equal("b", Stored("b.txt"));
+            File.WriteAllText(Path.Combine(source, "e.txt"), "e");
+            Drop(Files("e.txt"), Item("b.txt"));
+            Assert.Equal(new[] { "b.txt;1 KB;", "e.txt;1 KB;" }, Rows());
 
             Call(folder, "MainMenuViewUpItem_Click", null, null);
             Assert.Equal("", Get<ToolStripTextBox>(folder, "MainMenuPathText").Text);
@@ -181,6 +200,14 @@ namespace Security.Tests
             Assert.False(Directory.Exists(docs.SourceFileName));
             Assert.Equal("", folder.mCryptoSafe.GetCryptoStorageFileName(docs.HashName));
             Assert.Equal(new[] { "c.txt;1 KB;" }, Rows());
+
+            // No for a subfolder keeps it and the folder that holds it.
+            DropTree();
+            Select("tree");
+            asked = Answer("Button1", "Button1", "Button3");
+            Call(folder, "MainMenuFileDeleteItem_Click", null, null);
+            Assert.Equal("Are you sure you want to delete this item?|The folder 'tree' is not empty. Delete anyways?|The folder 'sub' is not empty. Delete anyways?", asked());
+            Assert.Equal(new[] { "c.txt;1 KB;", "tree;;File Folder" }, Rows());
         }
 
         [Fact]
@@ -191,10 +218,13 @@ namespace Security.Tests
             Drop(dragged, Item("docs"));
             Select("a.txt");
             Drop((DataObjectEx)Call(folder, "GetSelectedItemsDataObject"), Item("docs"));
+            DropTree();
+            Select("tree");
+            Drop((DataObjectEx)Call(folder, "GetSelectedItemsDataObject"), Item("docs"));
 
             Select("docs");
             Call(folder, "CryptoStoregeViewList_DoubleClick", list, EventArgs.Empty);
-            Assert.Equal(new[] { "a.txt;2 KB;", "b.txt;1 KB;", "Copy of a.txt;2 KB;" }, Rows());
+            Assert.Equal(new[] { "a.txt;2 KB;", "b.txt;1 KB;", "Copy of a.txt;2 KB;", "tree;;File Folder" }, Rows());
             Assert.Equal(new string('a', 1500), Stored("Copy of a.txt"));
         }
 
