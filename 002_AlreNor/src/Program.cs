@@ -54,7 +54,7 @@ namespace AlreNor
                 folder.bExit = true;
                 folder.Close();
                 safe.SaveCryptoStorageDataSet(folder.ezCryptoStorageFileNamePath);
-                safe.SaveDataSet(safePath);
+                SaveSafe(safe, safePath);
                 trayIcon.Visible = false;
                 Application.Exit();
             });
@@ -76,7 +76,7 @@ namespace AlreNor
                 {
                     return false;
                 }
-                safe.SaveDataSet(safePath);
+                SaveSafe(safe, safePath);
                 return true;
             }
 
@@ -118,6 +118,14 @@ namespace AlreNor
             return folder;
         }
 
+        static void SaveSafe(CryptoSafeData safe, string safePath)
+        {
+            if (!safe.SaveDataSet(safePath))
+            {
+                EZMessageBox.ShowMessage("The safe could not be saved.", "ZenroLia");
+            }
+        }
+
         static EZWizard CreateWizard(CryptoSafeData safe, MultiLanguage language, EZWizard.EZWizardType type)
         {
             EZWizard wizard = new EZWizard();
@@ -151,7 +159,7 @@ namespace AlreNor
                     safe.RemoveLocation(wizard.theLocationName);
                     break;
             }
-            safe.SaveDataSet(safePath);
+            SaveSafe(safe, safePath);
         }
 
         static void HintWizard(CryptoSafeData safe, MultiLanguage language, string safePath)
@@ -160,7 +168,7 @@ namespace AlreNor
             EZWizard wizard = CreateWizard(safe, language, EZWizard.EZWizardType.EZWizardType_Hint);
             if (wizard.ShowDialog() == DialogResult.OK)
             {
-                safe.SaveDataSet(safePath);
+                SaveSafe(safe, safePath);
             }
         }
     }

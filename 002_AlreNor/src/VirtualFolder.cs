@@ -949,8 +949,9 @@ namespace AlreNor
                 }
 
                 // The item is decrypted into the temp folder before launch, and the copy stays
-                // there until its program exits.
-                mCryptoSafe.DecryptFileToTempFolder(filePath, filepath);
+                // there until its program exits. An item that does not decrypt is not launched.
+                if (!mCryptoSafe.DecryptFileToTempFolder(filePath, filepath))
+                    return;
                 System.IO.FileInfo fi = new System.IO.FileInfo(filepath);
 
                 Process myProcess = new Process();
@@ -1440,7 +1441,9 @@ namespace AlreNor
                 dataObjItem.WriteTime = fi.LastWriteTime;
                 mCryptoSafe.AddCryptoStorageFileName(dataObjItem);
 
-                mCryptoSafe.AddFileToCryptoStorage(file, cryptoFolderPath);
+                // A file that could not be stored is not listed.
+                if (!mCryptoSafe.AddFileToCryptoStorage(file, cryptoFolderPath))
+                    mCryptoSafe.RemoveCryptoStorageFileName(filename);
             }
             return dlgResult;
         }

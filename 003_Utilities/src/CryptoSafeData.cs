@@ -258,12 +258,12 @@ namespace Utilities
 			FileStream fs = null;
 			try
 			{
-				byte[] buf = ms.GetBuffer();
+				byte[] buf = ms.ToArray();
 
 				EZCrypto.RijndaelCrypto rc = new RijndaelCrypto();
 				buf = rc.Encrypt(buf, EZCryptoAPI.StringToByte(key));
 
-				fs = new FileStream(dstPath, FileMode.OpenOrCreate, FileAccess.Write);
+				fs = new FileStream(dstPath, FileMode.Create, FileAccess.Write);
 				fs.Write(buf, 0, buf.Length);
 			}
 			catch (System.Exception)
@@ -293,37 +293,42 @@ namespace Utilities
 			return msRet;
 		}
 
-		public void DecryptFileToTempFolder(string srcPath, string dstPath)
+		public bool DecryptFileToTempFolder(string srcPath, string dstPath)
 		{
 			string key = GetVirtualFolderKey();
 
 			try
 			{
 				MemoryStream msTemp = EZCrypto.RijndaelCrypto.DecryptFileToMemoryStream(srcPath, key);
-				EZCryptoAPI.GZipDecompressMemoryToFile(msTemp, dstPath);
+				return EZCryptoAPI.GZipDecompressMemoryToFile(msTemp, dstPath);
 			}
 			catch (System.Exception)
 			{
 			}
+			return false;
 		}
 
-		public void AddFileToCryptoStorage(string srcPath, string dstPath)
+		public bool AddFileToCryptoStorage(string srcPath, string dstPath)
 		{
 			string key = GetVirtualFolderKey();
+			bool success = false;
 			try
 			{
 				MemoryStream msTemp = EZCryptoAPI.GZipCompressFileToMemory(srcPath);
 				EZCrypto.RijndaelCrypto rc = new RijndaelCrypto();
-				rc.EncryptMemoryStreamToFile(msTemp, dstPath, key);
+				// A source that cannot be read leaves the stored file as it was.
+				success = msTemp != null && rc.EncryptMemoryStreamToFile(msTemp, dstPath, key);
 			}
 			catch (System.Exception)
 			{
 			}
 			CryptoStorageDataSetChanged = true;
+			return success;
 		}
 		public void LoadCryptoStorageDataSet(string filenamepath)
 		{
 			string sXml = "";
+			mCryptoStorageUnreadPath = null;
 			try
 			{
 				DataSet dsTemp = new DataSet("CryptoStorageDirectoryDataset");
@@ -343,12 +348,14 @@ namespace Utilities
 			catch (System.Exception)
 			{
 				mCryptoStorageDataSet = GetCryptoStorageDataset();
+				// A directory file that exists but does not load is not overwritten by this list.
+				if (File.Exists(filenamepath)) mCryptoStorageUnreadPath = filenamepath;
 			}
 			CryptoStorageDataSetChanged = false;
 		}
 		public void SaveCryptoStorageDataSet(string filenamepath)
 		{
-			if (mCryptoStorageDataSet == null)
+			if (mCryptoStorageDataSet == null || filenamepath == mCryptoStorageUnreadPath)
 			{
 				return;
 			}
@@ -371,11 +378,11 @@ namespace Utilities
 
 				drTemp["Directory"] = EZCryptoAPI.Base64Encode(btTemp);
 				dsTemp.WriteXml(filenamepath);
+				CryptoStorageDataSetChanged = false;
 			}
 			catch (System.Exception)
 			{
 			}
-			CryptoStorageDataSetChanged = false;
 		}
 
 		public bool ApplyActivationKey(string encryptedkey)
@@ -577,6 +584,7 @@ namespace Utilities
 			}
 		}
 		private DataSet mCryptoStorageDataSet = null;
+		private string mCryptoStorageUnreadPath = null;
 		public DataSet CurrentDataSet
 		{
 			get
@@ -675,7 +683,7 @@ namespace Utilities
 				hintspasswords = hintspasswords + (string)dr[Field_HintKey];
 			}
 		}
-		public void SaveDataSet(string filepath)
+		public bool SaveDataSet(string filepath)
 		{
 			try
 			{
@@ -717,7 +725,9 @@ namespace Utilities
 			}
 			catch(System.Exception)
 			{
+				return false;
 			}
+			return true;
 		}
 		public string GetCryptoSafePasswordHints(string filepath)
 		{

@@ -211,9 +211,8 @@ namespace Utilities
                 stream.Read(b, 0, b.Length);
                 fd.nFileSizeLow = BitConverter.ToUInt32(b, 0);
 
-                // Only 260 bytes, or 130 UTF-16 characters, of the name are read here, even though
-                // the marshalled name field is 260 characters long.
-                b = new byte[260];
+                // The marshalled name field is 260 UTF-16 characters, or 520 bytes, long.
+                b = new byte[520];
                 stream.Read(b, 0, b.Length);
                 string name = "";
                 // Characters are decoded little-endian and stop at the first NUL, so trailing

@@ -88,15 +88,14 @@ namespace Utilities
                 regParent = regSoftware.OpenSubKey("ZenroLiaLogon", true);
                 if (regParent != null) 
                 { 
-                    // DeleteValue throws on a missing value, so the first absent name stops the
-                    // later deletes and the method returns false.
-                    regParent.DeleteValue("default");
-                    regParent.DeleteValue("hints");
-                    regParent.DeleteValue("cipher");
-                    regParent.DeleteValue("challange");
-                    regParent.DeleteValue("crypto");
-                    regParent.DeleteValue("ezdata1");
-                    regParent.DeleteValue("ezdata2");
+                    // A missing value is skipped, so an absent name does not stop the later deletes.
+                    regParent.DeleteValue("default", false);
+                    regParent.DeleteValue("hints", false);
+                    regParent.DeleteValue("cipher", false);
+                    regParent.DeleteValue("challange", false);
+                    regParent.DeleteValue("crypto", false);
+                    regParent.DeleteValue("ezdata1", false);
+                    regParent.DeleteValue("ezdata2", false);
                 }
             }
             catch (Exception)

@@ -131,8 +131,8 @@ namespace Utilities
                     break;
                 case MyMessageMode.mode_okcancel:
                 case MyMessageMode.mode_ok:
-                    // In OK/Cancel mode Button2 is the Ok button but returns Cancel.
-                    this.DialogResult = DialogResult.Cancel;
+                    // In OK/Cancel mode Button2 is the Ok button.
+                    this.DialogResult = DialogResult.OK;
                     break;
             }
             
@@ -214,6 +214,7 @@ namespace Utilities
             msgBox.Message = message;
             msgBox.MessageMode = mode;
             DialogResult result = msgBox.ShowDialog();
+            msgBox.Dispose();
             return result;
         }
         #endregion

@@ -711,6 +711,7 @@ namespace Utilities
                             Stream imageStream = GetResourceStream("underscore.bmp");
                             if (imageStream != null)
                             {
+                                if (ThisButton.BackgroundImage != null) ThisButton.BackgroundImage.Dispose();
                                 ThisButton.BackgroundImage = new Bitmap(imageStream);
                                 ThisButton.BackgroundImageLayout = ImageLayout.None;
                             }
@@ -750,6 +751,7 @@ namespace Utilities
                             Stream imageStream = GetResourceStream("minus.bmp");
                             if (imageStream != null)
                             {
+                                if (ThisButton.BackgroundImage != null) ThisButton.BackgroundImage.Dispose();
                                 ThisButton.BackgroundImage = new Bitmap(imageStream);
                                 ThisButton.BackgroundImageLayout = ImageLayout.None;
                             }
@@ -783,11 +785,12 @@ namespace Utilities
                     {
                         ThisButton.Text = "";
 
-                        // Each refresh loads a new Bitmap and replaces the previous
+                        // Each refresh loads a new Bitmap and replaces, and disposes, the previous
                         // BackgroundImage.
                         Stream imageStream = GetResourceStream("underscore.bmp");
                         if (imageStream != null)
                         {
+                            if (ThisButton.BackgroundImage != null) ThisButton.BackgroundImage.Dispose();
                             ThisButton.BackgroundImage = new Bitmap(imageStream);
                             ThisButton.BackgroundImageLayout = ImageLayout.None;
                         }
@@ -819,6 +822,7 @@ namespace Utilities
                         Stream imageStream = GetResourceStream("minus.bmp");
                         if (imageStream != null)
                         {
+                            if (ThisButton.BackgroundImage != null) ThisButton.BackgroundImage.Dispose();
                             ThisButton.BackgroundImage = new Bitmap(imageStream);
                             ThisButton.BackgroundImageLayout = ImageLayout.None;
                         }

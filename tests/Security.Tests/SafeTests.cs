@@ -56,6 +56,7 @@ namespace Security.Tests
 
             opened.LoadCurrentDataSet(safePath, "wrong");
             Assert.Null(opened.CurrentDataSet);
+            Assert.False(safe.SaveDataSet(Path.Combine(safePath, "not a folder", "CryptoSafe.xml")));
 
             safe.UpdateAdminOptions(true, "admin");
             safe.SaveDataSet(safePath);

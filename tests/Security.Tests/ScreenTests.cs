@@ -18,7 +18,7 @@ namespace Security.Tests
             {
                 (MyMessageMode.mode_ok, new[] { DialogResult.OK }),
                 (MyMessageMode.mode_yesno, new[] { DialogResult.Yes, DialogResult.No }),
-                (MyMessageMode.mode_okcancel, new[] { DialogResult.None, DialogResult.Cancel, DialogResult.Cancel }),
+                (MyMessageMode.mode_okcancel, new[] { DialogResult.None, DialogResult.OK, DialogResult.Cancel }),
                 (MyMessageMode.mode_yesnocancel, new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel }),
                 (MyMessageMode.mode_yesyesallnocancel, new[] { DialogResult.Yes, DialogResult.Ignore, DialogResult.No, DialogResult.Cancel }),
             };

@@ -115,6 +115,14 @@ namespace Security.Tests
             Assert.Equal("new c", Stored("c.txt"));
             Assert.Equal(3, list.Items.Count);
 
+            // A file held open by another program is not stored, and not listed.
+            File.WriteAllText(Path.Combine(source, "held.txt"), "held");
+            using (File.Open(Path.Combine(source, "held.txt"), FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Drop(Files("held.txt"), null);
+            }
+            Assert.Equal(3, list.Items.Count);
+
             // A paste asks again after that "Yes to all".
             File.WriteAllText(Path.Combine(source, "a.txt"), "pasted a");
             Clipboard.SetDataObject(Files("a.txt"));
@@ -245,6 +253,13 @@ namespace Security.Tests
 
             MemoryStream contents = (MemoryStream)data.GetData("FileContents");
             Assert.Equal(new string('a', 1500), Encoding.UTF8.GetString(contents.ToArray()));
+
+            // The second descriptor of a group starts where the first one ends.
+            Item("c.txt").Selected = true;
+            descriptors = (MemoryStream)((DataObjectEx)Call(folder, "GetSelectedItemsDataObject")).GetData("FileGroupDescriptorW");
+            descriptors.Position = 4;
+            string first = DataObjectEx.RetrieveFileDescryptor(descriptors).cFileName;
+            Assert.Equal(new[] { "a.txt", "c.txt" }, new[] { first, DataObjectEx.RetrieveFileDescryptor(descriptors).cFileName }.OrderBy(n => n));
         }
 
         [Fact]
@@ -257,6 +272,17 @@ namespace Security.Tests
             safe.LoadCryptoStorageDataSet(folder.ezCryptoStorageFileNamePath);
             Assert.Equal("a.txt", safe.GetCryptoStorageFileName(hash));
             Assert.Equal(1500, safe.GetCryptoFileProperty(hash).FileSize);
+
+            // A failed save leaves the list marked as changed.
+            safe.RemoveCryptoStorageFileName(hash);
+            safe.SaveCryptoStorageDataSet(Path.Combine(folder.ezCryptoStorageFileNamePath, "not a folder", "CryptoStorage.xml"));
+            Assert.True(safe.CryptoStorageDataSetChanged);
+
+            // A list file that does not load is not overwritten.
+            File.WriteAllText(folder.ezCryptoStorageFileNamePath, "damaged");
+            safe.LoadCryptoStorageDataSet(folder.ezCryptoStorageFileNamePath);
+            safe.SaveCryptoStorageDataSet(folder.ezCryptoStorageFileNamePath);
+            Assert.Equal("damaged", File.ReadAllText(folder.ezCryptoStorageFileNamePath));
         }
 
         [Fact]
