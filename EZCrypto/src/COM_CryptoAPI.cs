@@ -7,6 +7,83 @@ using System.Runtime.InteropServices;
 
 namespace EZCrypto
 {
+    #region COM INTERFACE
+
+    [Guid("37A7248A-B332-4bb7-8B4B-03D50DA164ED")]
+    public interface CryptoAPI_Interface
+    {
+        [DispId(1)]
+        void COM_MD5Hash([In] IntPtr ptr, [In] int len, IntPtr hash, ref int hashLen);
+
+        [DispId(2)]
+        void COM_SHA1Hash([In] IntPtr ptr, [In] int len, IntPtr hash, ref int hashLen);
+
+        [DispId(3)]
+        void COM_SHA256Hash([In] IntPtr ptr, [In] int len, IntPtr hash, ref int hashLen);
+
+        [DispId(4)]
+        void COM_SHA512Hash([In] IntPtr ptr, [In] int len, IntPtr hash, ref int hashLen);
+
+        [DispId(5)]
+        void COM_SHA1HMAC([In] IntPtr challangePtr, [In] int challangeLen, [In] IntPtr keyPtr, [In] int keyLen, IntPtr hmac, ref int hashLen);
+
+        [DispId(6)]
+        void COM_MD5HMAC([In] IntPtr challangePtr, [In] int challangeLen, [In] IntPtr keyPtr, [In] int keyLen, IntPtr hmac, ref int hashLen);
+
+
+        [DispId(7)]
+        void COM_GetMotherboardSerialNumber(IntPtr serialPtr, ref int serialLen);
+
+        [DispId(8)]
+        void COM_GetProcessorSerialNumber(IntPtr serialPtr, ref int serialLen);
+
+
+        [DispId(9)]
+        void COM_RijndaelEncrypt([In] IntPtr dataPtr, [In] int dataLen, [In] IntPtr passwordPtr, [In] int passwordLen, IntPtr encryptedPtr, ref int encryptedLen);
+
+        [DispId(10)]
+        void COM_RijndaelDecrypt([In] IntPtr dataPtr, [In] int dataLen, [In] IntPtr passwordPtr, [In] int passwordLen, IntPtr decryptedPtr, ref int decryptedLen);
+
+        [DispId(11)]
+        void COM_MD5FileHash([In] IntPtr ptrPath, [In] int len, IntPtr hash, ref int hashLen);
+
+        [DispId(12)]
+        void COM_SHA1FileHash([In] IntPtr ptrPath, [In] int len, IntPtr hash, ref int hashLen);
+
+        [DispId(13)]
+        void COM_SHA256FileHash([In] IntPtr ptrPath, [In] int len, IntPtr hash, ref int hashLen);
+
+        [DispId(14)]
+        void COM_SHA512FileHash([In] IntPtr ptrPath, [In] int len, IntPtr hash, ref int hashLen);
+
+        [DispId(15)]
+        void COM_EncryptFile([In] IntPtr srcNamePtr, [In] int srcNameLen, [In] IntPtr dstNamePtr, [In] int dstNameLen, [In] IntPtr passwordPtr, [In] int passwordLen, ref int success);
+
+        [DispId(16)]
+        void COM_DecryptFile([In] IntPtr srcNamePtr, [In] int srcNameLen, [In] IntPtr dstNamePtr, [In] int dstNameLen, [In] IntPtr passwordPtr, [In] int passwordLen, ref int success);
+
+        [DispId(17)]
+        void COM_GenerateCryptoRandomBuffer(int len, IntPtr bufferPtr, ref int bufferLen);
+
+        [DispId(18)]
+        void COM_GetGinaSettings(IntPtr bufferPtr, int bufferLen, ref int allowOtherUsers, ref int AllowShutdown);
+
+        [DispId(19)]
+        void COM_GetGinaHints(IntPtr bufferPtr, ref int bufferLen);
+
+        [DispId(20)]
+        void COM_GetGinaUserInfo(IntPtr hintPassPtr, int hintPassLen, IntPtr userNamePtr, ref int userNameLen, IntPtr passwordPtr, ref int passwordLen, ref int success);
+
+    }
+
+    [Guid("5C1A8E4D-3F2B-4A7C-9D61-2E8B7F0A4C93")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface CryptoAPI_Events
+    {
+    }
+
+    #endregion
+
 	#region EZCryptoAPI
 
 	#region COM Interface
