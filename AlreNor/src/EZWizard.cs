@@ -124,7 +124,7 @@ namespace AlreNor
         private System.Windows.Forms.RadioButton RemoveHintFunction;
         private System.Windows.Forms.RadioButton AddHintFunction;
         private System.Windows.Forms.RadioButton ViewHintsListFunction;
-        private System.Windows.Forms.Panel ViewHintsLisPanel;
+        private System.Windows.Forms.Panel ViewHintsListPanel;
         private System.Windows.Forms.ListView HintsListView;
         private System.Windows.Forms.ColumnHeader HintHeader;
         private System.Windows.Forms.ColumnHeader HintPasswordHeader;
@@ -945,7 +945,7 @@ namespace AlreNor
                 mCryptoSafe.RefreshHintListView (this.HintsListView, this.PlainTextPasswordCheck.Checked);
                 //  hide current panel and show next panel
                 this.HintFunctionPanel.Visible = false;
-                this.ViewHintsLisPanel.Visible = true;
+                this.ViewHintsListPanel.Visible = true;
             }
             else if (CurrentStep == 2)
             {
@@ -1371,7 +1371,7 @@ namespace AlreNor
             this.InitHintsPanel.Visible     = false;
             this.HintFunctionPanel.Visible  = false;				
             this.EZFunctionPanel.Visible    = false;
-            this.ViewHintsLisPanel.Visible  = false;
+            this.ViewHintsListPanel.Visible  = false;
             this.SelectLocationPanel.Visible= false;
             this.EnterLocationNamePanel.Visible=false;
             this.LocationPasswordPanel.Visible=false;
@@ -1512,7 +1512,7 @@ namespace AlreNor
             this.ViewHintsListFunction = new System.Windows.Forms.RadioButton();
             this.RemoveHintFunction = new System.Windows.Forms.RadioButton();
             this.AddHintFunction = new System.Windows.Forms.RadioButton();
-            this.ViewHintsLisPanel = new System.Windows.Forms.Panel();
+            this.ViewHintsListPanel = new System.Windows.Forms.Panel();
             this.PlainTextPasswordCheck = new System.Windows.Forms.CheckBox();
             this.HintsListView = new System.Windows.Forms.ListView();
             this.HintHeader = new System.Windows.Forms.ColumnHeader();
@@ -1531,7 +1531,7 @@ namespace AlreNor
             this.LocationPasswordPanel.SuspendLayout();
             this.LocationNotesPanel.SuspendLayout();
             this.HintFunctionPanel.SuspendLayout();
-            this.ViewHintsLisPanel.SuspendLayout();
+            this.ViewHintsListPanel.SuspendLayout();
             this.InitHintsPanel.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -1876,16 +1876,16 @@ namespace AlreNor
             this.AddHintFunction.UseVisualStyleBackColor = true;
             this.AddHintFunction.Click += new System.EventHandler(this.EZPasswordFunction_Click);
             // 
-            // ViewHintsLisPanel
+            // ViewHintsListPanel
             // 
-            this.ViewHintsLisPanel.BackColor = System.Drawing.Color.DeepSkyBlue;
-            this.ViewHintsLisPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.ViewHintsLisPanel.Controls.Add(this.HintsListView);
-            this.ViewHintsLisPanel.Controls.Add(this.PlainTextPasswordCheck);
-            this.ViewHintsLisPanel.Location = new System.Drawing.Point(5, 38);
-            this.ViewHintsLisPanel.Name = "ViewHintsLisPanel";
-            this.ViewHintsLisPanel.Size = new System.Drawing.Size(458, 200);
-            this.ViewHintsLisPanel.TabIndex = 20;
+            this.ViewHintsListPanel.BackColor = System.Drawing.Color.DeepSkyBlue;
+            this.ViewHintsListPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.ViewHintsListPanel.Controls.Add(this.HintsListView);
+            this.ViewHintsListPanel.Controls.Add(this.PlainTextPasswordCheck);
+            this.ViewHintsListPanel.Location = new System.Drawing.Point(5, 38);
+            this.ViewHintsListPanel.Name = "ViewHintsListPanel";
+            this.ViewHintsListPanel.Size = new System.Drawing.Size(458, 200);
+            this.ViewHintsListPanel.TabIndex = 20;
             // 
             // PlainTextPasswordCheck
             // 
@@ -2014,7 +2014,7 @@ namespace AlreNor
             this.Controls.Add(this.InitHintsPanel);
             this.Controls.Add(this.SelectLocationPanel);
             this.Controls.Add(this.LocationNotesPanel);
-            this.Controls.Add(this.ViewHintsLisPanel);
+            this.Controls.Add(this.ViewHintsListPanel);
             this.Controls.Add(this.HintFunctionPanel);
             this.Controls.Add(this.LocationPasswordPanel);
             this.Controls.Add(this.EnterLocationNamePanel);
@@ -2039,8 +2039,8 @@ namespace AlreNor
             this.LocationNotesPanel.PerformLayout();
             this.HintFunctionPanel.ResumeLayout(false);
             this.HintFunctionPanel.PerformLayout();
-            this.ViewHintsLisPanel.ResumeLayout(false);
-            this.ViewHintsLisPanel.PerformLayout();
+            this.ViewHintsListPanel.ResumeLayout(false);
+            this.ViewHintsListPanel.PerformLayout();
             this.InitHintsPanel.ResumeLayout(false);
             this.InitHintsPanel.PerformLayout();
             this.ResumeLayout(false);

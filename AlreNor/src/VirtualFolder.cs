@@ -96,7 +96,7 @@ namespace AlreNor
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(VirtualFolder));
             this.MyContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.viewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.thumbsnailsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.thumbnailsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.iconsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.listToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.detailsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -123,7 +123,7 @@ namespace AlreNor
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.MainMenuViewUpItem = new System.Windows.Forms.ToolStripMenuItem();
             this.MainMenuPathText = new System.Windows.Forms.ToolStripTextBox();
-            this.CryptoStoregeViewList = new System.Windows.Forms.ListView();
+            this.CryptoStorageViewList = new System.Windows.Forms.ListView();
             this.NameColumn = new System.Windows.Forms.ColumnHeader();
             this.SizeColumn = new System.Windows.Forms.ColumnHeader();
             this.TypeColumn = new System.Windows.Forms.ColumnHeader();
@@ -151,7 +151,7 @@ namespace AlreNor
             // viewToolStripMenuItem
             // 
             this.viewToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.thumbsnailsToolStripMenuItem,
+            this.thumbnailsToolStripMenuItem,
             this.iconsToolStripMenuItem,
             this.listToolStripMenuItem,
             this.detailsToolStripMenuItem});
@@ -160,12 +160,12 @@ namespace AlreNor
             this.viewToolStripMenuItem.Text = "View";
             this.viewToolStripMenuItem.DropDownOpening += new System.EventHandler(this.viewToolStripMenuItem_DropDownOpening);
             // 
-            // thumbsnailsToolStripMenuItem
+            // thumbnailsToolStripMenuItem
             // 
-            this.thumbsnailsToolStripMenuItem.Name = "thumbsnailsToolStripMenuItem";
-            this.thumbsnailsToolStripMenuItem.Size = new System.Drawing.Size(165, 22);
-            this.thumbsnailsToolStripMenuItem.Text = "Thumbnails";
-            this.thumbsnailsToolStripMenuItem.Click += new System.EventHandler(this.MainMenuViewThumbnailsItem_Click);
+            this.thumbnailsToolStripMenuItem.Name = "thumbnailsToolStripMenuItem";
+            this.thumbnailsToolStripMenuItem.Size = new System.Drawing.Size(165, 22);
+            this.thumbnailsToolStripMenuItem.Text = "Thumbnails";
+            this.thumbnailsToolStripMenuItem.Click += new System.EventHandler(this.MainMenuViewThumbnailsItem_Click);
             // 
             // iconsToolStripMenuItem
             // 
@@ -379,29 +379,29 @@ namespace AlreNor
             this.MainMenuPathText.Name = "MainMenuPathText";
             this.MainMenuPathText.Size = new System.Drawing.Size(400, 23);
             // 
-            // CryptoStoregeViewList
+            // CryptoStorageViewList
             // 
-            this.CryptoStoregeViewList.AllowDrop = true;
-            this.CryptoStoregeViewList.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
+            this.CryptoStorageViewList.AllowDrop = true;
+            this.CryptoStorageViewList.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
             this.NameColumn,
             this.SizeColumn,
             this.TypeColumn});
-            this.CryptoStoregeViewList.ContextMenuStrip = this.MyContextMenu;
-            this.CryptoStoregeViewList.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.CryptoStoregeViewList.GridLines = true;
-            this.CryptoStoregeViewList.LabelEdit = true;
-            this.CryptoStoregeViewList.Location = new System.Drawing.Point(0, 30);
-            this.CryptoStoregeViewList.Name = "CryptoStoregeViewList";
-            this.CryptoStoregeViewList.Size = new System.Drawing.Size(605, 397);
-            this.CryptoStoregeViewList.TabIndex = 3;
-            this.CryptoStoregeViewList.UseCompatibleStateImageBehavior = false;
-            this.CryptoStoregeViewList.AfterLabelEdit += new System.Windows.Forms.LabelEditEventHandler(this.CryptoStoregeViewList_AfterLabelEdit);
-            this.CryptoStoregeViewList.DoubleClick += new System.EventHandler(this.CryptoStoregeViewList_DoubleClick);
-            this.CryptoStoregeViewList.MouseUp += new System.Windows.Forms.MouseEventHandler(this.CryptoStoregeViewList_MouseUp);
-            this.CryptoStoregeViewList.DragDrop += new System.Windows.Forms.DragEventHandler(this.listView1_DragDrop);
-            this.CryptoStoregeViewList.DragEnter += new System.Windows.Forms.DragEventHandler(this.listView1_DragEnter);
-            this.CryptoStoregeViewList.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.CryptoStoregeViewList_ItemDrag);
-            this.CryptoStoregeViewList.DragOver += new System.Windows.Forms.DragEventHandler(this.CryptoStoregeViewList_DragOver);
+            this.CryptoStorageViewList.ContextMenuStrip = this.MyContextMenu;
+            this.CryptoStorageViewList.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.CryptoStorageViewList.GridLines = true;
+            this.CryptoStorageViewList.LabelEdit = true;
+            this.CryptoStorageViewList.Location = new System.Drawing.Point(0, 30);
+            this.CryptoStorageViewList.Name = "CryptoStorageViewList";
+            this.CryptoStorageViewList.Size = new System.Drawing.Size(605, 397);
+            this.CryptoStorageViewList.TabIndex = 3;
+            this.CryptoStorageViewList.UseCompatibleStateImageBehavior = false;
+            this.CryptoStorageViewList.AfterLabelEdit += new System.Windows.Forms.LabelEditEventHandler(this.CryptoStorageViewList_AfterLabelEdit);
+            this.CryptoStorageViewList.DoubleClick += new System.EventHandler(this.CryptoStorageViewList_DoubleClick);
+            this.CryptoStorageViewList.MouseUp += new System.Windows.Forms.MouseEventHandler(this.CryptoStorageViewList_MouseUp);
+            this.CryptoStorageViewList.DragDrop += new System.Windows.Forms.DragEventHandler(this.CryptoStorageViewList_DragDrop);
+            this.CryptoStorageViewList.DragEnter += new System.Windows.Forms.DragEventHandler(this.CryptoStorageViewList_DragEnter);
+            this.CryptoStorageViewList.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.CryptoStorageViewList_ItemDrag);
+            this.CryptoStorageViewList.DragOver += new System.Windows.Forms.DragEventHandler(this.CryptoStorageViewList_DragOver);
             // 
             // NameColumn
             // 
@@ -424,7 +424,7 @@ namespace AlreNor
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(606, 427);
-            this.Controls.Add(this.CryptoStoregeViewList);
+            this.Controls.Add(this.CryptoStorageViewList);
             this.Controls.Add(this.MainMenu);
             this.MinimumSize = new System.Drawing.Size(614, 461);
             this.Name = "VirtualFolder";
@@ -443,7 +443,7 @@ namespace AlreNor
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.ContextMenuStrip MyContextMenu;
         private System.Windows.Forms.ToolStripMenuItem viewToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem thumbsnailsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem thumbnailsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem iconsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem listToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem detailsToolStripMenuItem;
@@ -470,7 +470,7 @@ namespace AlreNor
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripMenuItem MainMenuViewUpItem;
         private System.Windows.Forms.ToolStripTextBox MainMenuPathText;
-        private System.Windows.Forms.ListView CryptoStoregeViewList;
+        private System.Windows.Forms.ListView CryptoStorageViewList;
         private System.Windows.Forms.ColumnHeader NameColumn;
         private System.Windows.Forms.ColumnHeader SizeColumn;
         private System.Windows.Forms.ColumnHeader TypeColumn;
@@ -521,8 +521,8 @@ namespace AlreNor
         {
             Rectangle r = this.ClientRectangle;
             // The list fills the client area below the menu strip.
-            CryptoStoregeViewList.Size = new Size(r.Width, r.Height - MainMenu.Height);
-            CryptoStoregeViewList.Location = new Point(r.X, r.Y + MainMenu.Height);
+            CryptoStorageViewList.Size = new Size(r.Width, r.Height - MainMenu.Height);
+            CryptoStorageViewList.Location = new Point(r.X, r.Y + MainMenu.Height);
         }
 
         private System.IO.Stream GetResourceStream(string resource)
@@ -632,7 +632,7 @@ namespace AlreNor
             // these lists before it.
             ImageList largeImageList = new ImageList();
             largeImageList.ImageSize = new Size(32, 32);
-            CryptoStoregeViewList.LargeImageList = largeImageList;
+            CryptoStorageViewList.LargeImageList = largeImageList;
             System.IO.Stream imgStream = GetResourceStream("folder.ico");
             if (imgStream != null)
             {
@@ -641,7 +641,7 @@ namespace AlreNor
 
             ImageList smallImageList = new ImageList();
             smallImageList.ImageSize = new Size(16, 16);
-            CryptoStoregeViewList.SmallImageList = smallImageList;
+            CryptoStorageViewList.SmallImageList = smallImageList;
             imgStream = GetResourceStream("folder.ico");
             if (imgStream != null)
             {
@@ -664,16 +664,16 @@ namespace AlreNor
             renameToolStripMenuItem.Enabled = false;          
             int i = 0;
 
-            if (CryptoStoregeViewList.SelectedItems.Count > 0)
+            if (CryptoStorageViewList.SelectedItems.Count > 0)
             {
                 deleteToolStripMenuItem.Enabled = true;
                 copyToolStripMenuItem.Enabled = true;
                 // The selection is captured when the menu opens, so Copy and Delete act on the
                 // items selected at that moment.
                 ViewListSelectedItemsList = new ArrayList();
-                for (i = 0; i < CryptoStoregeViewList.SelectedItems.Count; i++)
+                for (i = 0; i < CryptoStorageViewList.SelectedItems.Count; i++)
                 {
-                    ViewListSelectedItemsList.Add(CryptoStoregeViewList.SelectedItems[i]);
+                    ViewListSelectedItemsList.Add(CryptoStorageViewList.SelectedItems[i]);
                 }
             }
             else
@@ -681,7 +681,7 @@ namespace AlreNor
                 ViewListSelectedItemsList = null;
             }
 
-            if (CryptoStoregeViewList.SelectedItems.Count == 1)
+            if (CryptoStorageViewList.SelectedItems.Count == 1)
             {
                 renameToolStripMenuItem.Enabled = true;
             }
@@ -708,8 +708,8 @@ namespace AlreNor
                 mCryptoSafe.SaveCryptoStorageDataSet(ezCryptoStorageFileNamePath);
             }
 
-            CryptoStoregeViewList.BeginUpdate();
-            CryptoStoregeViewList.Items.Clear();
+            CryptoStorageViewList.BeginUpdate();
+            CryptoStorageViewList.Items.Clear();
 
             string parentFolderPath = ezCryptoStorageDirPath;
             // With ParentFolder "H1\\H2", the listed folder is the storage directory followed by
@@ -748,7 +748,7 @@ namespace AlreNor
                 dataObjItem.FileAttributes = SHGFI_USEFILEATTRIBUTES;
                 dataObjItem.ParentFolder = ParentFolder;
                 lvItem.Tag = dataObjItem;
-                CryptoStoregeViewList.Items.Add(lvItem);
+                CryptoStorageViewList.Items.Add(lvItem);
             }
 
             string[] files = Directory.GetFiles(parentFolderPath);
@@ -782,7 +782,7 @@ namespace AlreNor
                     strArray[0] = dataObjItem.FileName;
                     strArray[1] = size.ToString() + " KB";
                     strArray[2] = GetTypeNameString(dataObjItem.FileName);
-                    lvItem = new ListViewItem(strArray, GetImageIndex(dataObjItem, CryptoStoregeViewList.View == View.LargeIcon));
+                    lvItem = new ListViewItem(strArray, GetImageIndex(dataObjItem, CryptoStorageViewList.View == View.LargeIcon));
 
                     // SourceFileName is set to the stored file's path, and the store-back on
                     // program exit encrypts to this path.
@@ -790,10 +790,10 @@ namespace AlreNor
                     dataObjItem.FileAttributes = FILE_ATTRIBUTE_NORMAL;
                     dataObjItem.ParentFolder = ParentFolder;
                     lvItem.Tag = dataObjItem;
-                    CryptoStoregeViewList.Items.Add(lvItem);
+                    CryptoStorageViewList.Items.Add(lvItem);
                 }
             }
-            CryptoStoregeViewList.EndUpdate();
+            CryptoStorageViewList.EndUpdate();
         }
 
         private void upToolStripMenuItem_Click(object sender, EventArgs e)
@@ -827,7 +827,7 @@ namespace AlreNor
                 if (fileName.ToUpper() == "~~~TEMP~~~" || fileName == "~~~EXECICONS~~~")
                     continue;
 
-                GetSeletectItemsList(folder, "", ref itemLists);
+                GetSelectedItemsList(folder, "", ref itemLists);
             }
 
             string[] files = Directory.GetFiles(parentFolderPath);
@@ -840,7 +840,7 @@ namespace AlreNor
                     fileName = file.Substring(index + 1);
                 }
 
-                GetSeletectItemsList(file, "", ref itemLists);
+                GetSelectedItemsList(file, "", ref itemLists);
             }
 
             return itemLists;
@@ -889,16 +889,16 @@ namespace AlreNor
         }
 
         
-        private void CryptoStoregeViewList_DoubleClick(object sender, EventArgs e)
+        private void CryptoStorageViewList_DoubleClick(object sender, EventArgs e)
         {
-            if (CryptoStoregeViewList.SelectedIndices.Count <= 0)
+            if (CryptoStorageViewList.SelectedIndices.Count <= 0)
                 return;
 
-            int intselectedindex = CryptoStoregeViewList.SelectedIndices[0];
+            int intselectedindex = CryptoStorageViewList.SelectedIndices[0];
             if (intselectedindex >= 0)
             {
                 //Since user can select only one item, get the item
-                ListViewItem lvi = CryptoStoregeViewList.SelectedItems[0];
+                ListViewItem lvi = CryptoStorageViewList.SelectedItems[0];
                 DataObjectEx.DataObjectItem item = (DataObjectEx.DataObjectItem)lvi.Tag;
                 // Items tagged with SHGFI_USEFILEATTRIBUTES are folders, and files carry
                 // FILE_ATTRIBUTE_NORMAL. The shell flag is reused here only as a folder marker,
@@ -1099,8 +1099,8 @@ namespace AlreNor
                         // The index is read before Add, so it equals the position the icon takes
                         // in the list. Index 0 is the folder icon loaded at form load, so the
                         // first extension cached gets index 1.
-                        SmallIconCacheMap[ikey] = (int)CryptoStoregeViewList.SmallImageList.Images.Count;
-                        CryptoStoregeViewList.SmallImageList.Images.Add(fileIcon); //Add the next index
+                        SmallIconCacheMap[ikey] = (int)CryptoStorageViewList.SmallImageList.Images.Count;
+                        CryptoStorageViewList.SmallImageList.Images.Add(fileIcon); //Add the next index
                     }
                 }
 
@@ -1111,8 +1111,8 @@ namespace AlreNor
                     if (shResult != 0)
                     {
                         fileIcon = System.Drawing.Icon.FromHandle(shfi.hIcon);
-                        LargeIconCacheMap[ikey] = (int)CryptoStoregeViewList.LargeImageList.Images.Count;
-                        CryptoStoregeViewList.LargeImageList.Images.Add(fileIcon); //Add the next index
+                        LargeIconCacheMap[ikey] = (int)CryptoStorageViewList.LargeImageList.Images.Count;
+                        CryptoStorageViewList.LargeImageList.Images.Add(fileIcon); //Add the next index
                     }
                 }
 
@@ -1160,10 +1160,10 @@ namespace AlreNor
                 Icon fileIcon = new Icon(ms);
                 // The same icon goes into both lists so both the small and the large views can
                 // show it.
-                LargeIconCacheMap[fileext] = (int)CryptoStoregeViewList.LargeImageList.Images.Count;
-                CryptoStoregeViewList.LargeImageList.Images.Add(fileIcon); //Add the next index
-                SmallIconCacheMap[fileext] = (int)CryptoStoregeViewList.SmallImageList.Images.Count;
-                CryptoStoregeViewList.SmallImageList.Images.Add(fileIcon); //Add the next index
+                LargeIconCacheMap[fileext] = (int)CryptoStorageViewList.LargeImageList.Images.Count;
+                CryptoStorageViewList.LargeImageList.Images.Add(fileIcon); //Add the next index
+                SmallIconCacheMap[fileext] = (int)CryptoStorageViewList.SmallImageList.Images.Count;
+                CryptoStorageViewList.SmallImageList.Images.Add(fileIcon); //Add the next index
             }
 
             // A result of -1 means no image, and the item is then shown without an icon.
@@ -1426,10 +1426,10 @@ namespace AlreNor
                         iconForFile.Save(ms);
                         mCryptoSafe.EncryptExecIconToDisk(ms, ezCryptoExecIconsFolderPath + "\\" + filename);
                     }
-                    LargeIconCacheMap[ikey] = (int)CryptoStoregeViewList.LargeImageList.Images.Count;
-                    CryptoStoregeViewList.LargeImageList.Images.Add(iconForFile); //Add the next index
-                    SmallIconCacheMap[ikey] = (int)CryptoStoregeViewList.SmallImageList.Images.Count;
-                    CryptoStoregeViewList.SmallImageList.Images.Add(iconForFile); //Add the next index
+                    LargeIconCacheMap[ikey] = (int)CryptoStorageViewList.LargeImageList.Images.Count;
+                    CryptoStorageViewList.LargeImageList.Images.Add(iconForFile); //Add the next index
+                    SmallIconCacheMap[ikey] = (int)CryptoStorageViewList.SmallImageList.Images.Count;
+                    CryptoStorageViewList.SmallImageList.Images.Add(iconForFile); //Add the next index
                 }
 
                 dataObjItem.HashName = filename;
@@ -1453,15 +1453,15 @@ namespace AlreNor
         /// </summary>
         /// <param name="sender">The sender object</param>
         /// <param name="e">The event</param>
-        private void listView1_DragDrop(object sender, DragEventArgs e)
+        private void CryptoStorageViewList_DragDrop(object sender, DragEventArgs e)
         {
             //Use the target pointer position to compute the 'cut or paste' path
             string parent = ParentFolder;
             // Dropping onto a folder item targets that folder, and dropping anywhere else
             // targets the folder in view. The drop point arrives in screen coordinates and is
             // converted to the list's coordinates first.
-            Point p = CryptoStoregeViewList.PointToClient(new Point(e.X, e.Y));
-            ListViewItem lvi = CryptoStoregeViewList.GetItemAt(p.X, p.Y);
+            Point p = CryptoStorageViewList.PointToClient(new Point(e.X, e.Y));
+            ListViewItem lvi = CryptoStorageViewList.GetItemAt(p.X, p.Y);
             if (lvi != null)
             {
                 DataObjectEx.DataObjectItem lvitag = (DataObjectEx.DataObjectItem)lvi.Tag;
@@ -1647,9 +1647,9 @@ namespace AlreNor
             ListViewItem lvi = null;
             DataObjectEx.DataObjectItem dataObjItem;
             bool flagfilename = false;
-            for (int i = 0; i < CryptoStoregeViewList.Items.Count; i++)
+            for (int i = 0; i < CryptoStorageViewList.Items.Count; i++)
             {
-                lvi = CryptoStoregeViewList.Items[i];
+                lvi = CryptoStorageViewList.Items[i];
                 dataObjItem = (DataObjectEx.DataObjectItem)lvi.Tag;
                 if (dataObjItem.FileName.ToUpper() == filename.ToUpper())
                 {
@@ -1665,7 +1665,7 @@ namespace AlreNor
         /// </summary>
         /// <param name="sender">The sender object</param>
         /// <param name="e">The event</param>
-        private void CryptoStoregeViewList_AfterLabelEdit(object sender, LabelEditEventArgs e)
+        private void CryptoStorageViewList_AfterLabelEdit(object sender, LabelEditEventArgs e)
         {
             // A null label means the edit ended without a change, and empty names are ignored as
             // well.
@@ -1684,7 +1684,7 @@ namespace AlreNor
                     return;
                 }
 
-                ListViewItem lvi = CryptoStoregeViewList.Items[e.Item];
+                ListViewItem lvi = CryptoStorageViewList.Items[e.Item];
                 DataObjectEx.DataObjectItem dataObjItem = (DataObjectEx.DataObjectItem)lvi.Tag;
 
                 // The new name is stored in lower case, under the item's unchanged hash name.
@@ -1701,10 +1701,10 @@ namespace AlreNor
         /// </summary>
         /// <param name="sender">The sender object</param>
         /// <param name="e">The event</param>
-        private void CryptoStoregeViewList_DragOver(object sender, DragEventArgs e)
+        private void CryptoStorageViewList_DragOver(object sender, DragEventArgs e)
         {
-            Point p = CryptoStoregeViewList.PointToClient(new Point(e.X, e.Y));
-            ListViewItem lvi = CryptoStoregeViewList.GetItemAt(p.X, p.Y);
+            Point p = CryptoStorageViewList.PointToClient(new Point(e.X, e.Y));
+            ListViewItem lvi = CryptoStorageViewList.GetItemAt(p.X, p.Y);
 
             if (lvi == null)
             {
@@ -1735,7 +1735,7 @@ namespace AlreNor
         /// </summary>
         /// <param name="sender">The sender object</param>
         /// <param name="e">The event</param>
-        private void listView1_DragEnter(object sender, DragEventArgs e)
+        private void CryptoStorageViewList_DragEnter(object sender, DragEventArgs e)
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
@@ -1777,7 +1777,7 @@ namespace AlreNor
         {
             UncheckMainMenuViewItems();
             MainMenuViewIconsItem.Checked = true;
-            CryptoStoregeViewList.View = View.SmallIcon;
+            CryptoStorageViewList.View = View.SmallIcon;
             RefreshCryptoView();
         }
 
@@ -1790,7 +1790,7 @@ namespace AlreNor
         {
             UncheckMainMenuViewItems();
             MainMenuViewListItem.Checked = true;
-            CryptoStoregeViewList.View = View.List;
+            CryptoStorageViewList.View = View.List;
             RefreshCryptoView();
         }
 
@@ -1803,7 +1803,7 @@ namespace AlreNor
         {
             UncheckMainMenuViewItems();
             MainMenuViewDetailsItem.Checked = true;
-            CryptoStoregeViewList.View = View.Details;
+            CryptoStorageViewList.View = View.Details;
             RefreshCryptoView();
         }
 
@@ -1816,11 +1816,11 @@ namespace AlreNor
         {
             MainMenuFileDeleteItem.Enabled = false;
             MainMenuFileRenameItem.Enabled = false;
-            if (CryptoStoregeViewList.SelectedItems.Count > 0)
+            if (CryptoStorageViewList.SelectedItems.Count > 0)
             {
                 MainMenuFileDeleteItem.Enabled = true;
             }
-            if (CryptoStoregeViewList.SelectedItems.Count == 1)
+            if (CryptoStorageViewList.SelectedItems.Count == 1)
             {
                 MainMenuFileRenameItem.Enabled = true;
             }
@@ -1836,7 +1836,7 @@ namespace AlreNor
         {
             MainMenuEditCopyItem.Enabled = false;
             MainMenuEditPasteItem.Enabled = false;
-            if (CryptoStoregeViewList.SelectedItems.Count > 0)
+            if (CryptoStorageViewList.SelectedItems.Count > 0)
             {
                 MainMenuEditCopyItem.Enabled = true;
             }
@@ -1944,7 +1944,7 @@ namespace AlreNor
             DialogResult dlgResult;
             string msg = "";
 
-            if (CryptoStoregeViewList.SelectedItems.Count == 1)
+            if (CryptoStorageViewList.SelectedItems.Count == 1)
             {
                 msg = MultiLanguageData["EZ_Message_28"];
                 if (msg == null || msg == string.Empty) msg = "Are you sure you want to delete this item?";
@@ -1954,7 +1954,7 @@ namespace AlreNor
             {
                 msg = MultiLanguageData["EZ_Message_29"];
                 if (msg == null || msg == string.Empty) msg = "Are you sure you want to delete these %1 items?";
-                msg = msg.Replace("%1", CryptoStoregeViewList.SelectedItems.Count.ToString());
+                msg = msg.Replace("%1", CryptoStorageViewList.SelectedItems.Count.ToString());
                 dlgResult = ShowMessageDlg(msg, "ZenroLia", MyMessageMode.mode_yesno);
             }
 
@@ -1965,9 +1965,9 @@ namespace AlreNor
                 return;
             }
 
-            for (int i = 0; i < CryptoStoregeViewList.SelectedItems.Count; i++)
+            for (int i = 0; i < CryptoStorageViewList.SelectedItems.Count; i++)
             {
-                dataObjItem = (DataObjectEx.DataObjectItem)CryptoStoregeViewList.SelectedItems[i].Tag;
+                dataObjItem = (DataObjectEx.DataObjectItem)CryptoStorageViewList.SelectedItems[i].Tag;
 
                 // Paths are built from the folder in view, which is where every selected item
                 // lives.
@@ -1990,7 +1990,7 @@ namespace AlreNor
         /// </summary>
         /// <param name="sender">The sender object</param>
         /// <param name="e">The event</param>
-        private void CryptoStoregeViewList_MouseUp(object sender, MouseEventArgs e)
+        private void CryptoStorageViewList_MouseUp(object sender, MouseEventArgs e)
         {
             ContextMenuMouseClicked = e.Location;
             // The flag set on ItemDrag is cleared on mouse up in the list.
@@ -2007,7 +2007,7 @@ namespace AlreNor
         {
             // This acts on the item under the point where the mouse was last released, not on the
             // selection.
-            ListViewHitTestInfo LVlvi = CryptoStoregeViewList.HitTest(ContextMenuMouseClicked);
+            ListViewHitTestInfo LVlvi = CryptoStorageViewList.HitTest(ContextMenuMouseClicked);
             if (LVlvi != null)
             {
                 ListViewItem lvi = LVlvi.Item;
@@ -2023,7 +2023,7 @@ namespace AlreNor
         /// <param name="e">The event</param>
         private void MainMenuFileRenameItem_Click(object sender, EventArgs e)
         {
-            CryptoStoregeViewList.SelectedItems[0].BeginEdit();
+            CryptoStorageViewList.SelectedItems[0].BeginEdit();
         }
 
         /// <summary>
@@ -2035,7 +2035,7 @@ namespace AlreNor
         {
             ListViewItem lvi = null;
             string destpath = ParentFolder;
-            ListViewHitTestInfo LVlvi = CryptoStoregeViewList.HitTest(ContextMenuMouseClicked);
+            ListViewHitTestInfo LVlvi = CryptoStorageViewList.HitTest(ContextMenuMouseClicked);
             if (LVlvi != null)
             {
                 lvi = LVlvi.Item;
@@ -2290,7 +2290,7 @@ namespace AlreNor
         /// <param name="innerpath">the input path</param>
         /// <param name="parent">The parent path</param>
         /// <param name="selectedList">The selected items list</param>
-        private void GetSeletectItemsList(string innerpath, string parent, ref ArrayList selectedList)
+        private void GetSelectedItemsList(string innerpath, string parent, ref ArrayList selectedList)
         {
             if (selectedList == null)
                 selectedList = new ArrayList();
@@ -2323,13 +2323,13 @@ namespace AlreNor
                 
                 foreach (string file in files)
                 {
-                    GetSeletectItemsList(file, parent, ref selectedList);
+                    GetSelectedItemsList(file, parent, ref selectedList);
                 }
 
                 //Explore all subdirectories under this directory path
                 foreach (string directory in directories)
                 {
-                    GetSeletectItemsList(directory, parent, ref selectedList);
+                    GetSelectedItemsList(directory, parent, ref selectedList);
                 }
 
                 return;
@@ -2359,7 +2359,7 @@ namespace AlreNor
         {
             DataObjectEx ezDragDrop = null;
 
-            if (CryptoStoregeViewList.SelectedItems.Count == 0)
+            if (CryptoStorageViewList.SelectedItems.Count == 0)
             {
                 return null;
             }
@@ -2372,16 +2372,16 @@ namespace AlreNor
             ArrayList selectedList = new ArrayList();
             // The parent is the disk path of the folder in view, so the names in the list become
             // relative to it.
-            for(int i= 0;i < CryptoStoregeViewList.SelectedItems.Count; i++)
+            for(int i= 0;i < CryptoStorageViewList.SelectedItems.Count; i++)
             {
-                dataObjItem = (DataObjectEx.DataObjectItem)CryptoStoregeViewList.SelectedItems[i].Tag;
+                dataObjItem = (DataObjectEx.DataObjectItem)CryptoStorageViewList.SelectedItems[i].Tag;
 
                 parentFolderPath = ezCryptoStorageDirPath;
                 parentFolderPath += (ParentFolder == null || ParentFolder == string.Empty) ? "" : "\\" + ParentFolder;
                 parent = parentFolderPath;
                 parentFolderPath = parentFolderPath + "\\" + dataObjItem.HashName;
 
-                GetSeletectItemsList(parentFolderPath, parent, ref selectedList);
+                GetSelectedItemsList(parentFolderPath, parent, ref selectedList);
             }
             
             if (selectedList.Count == 0)
@@ -2414,14 +2414,14 @@ namespace AlreNor
         /// </summary>
         /// <param name="sender">The sender object</param>
         /// <param name="e">The event</param>
-        private void CryptoStoregeViewList_ItemDrag(object sender, ItemDragEventArgs e)
+        private void CryptoStorageViewList_ItemDrag(object sender, ItemDragEventArgs e)
         {
             InternalDragDrop = true;
 
             DataObjectEx ezDragDrop = GetSelectedItemsDataObject();
             
             // Initiate drag drop
-            CryptoStoregeViewList.DoDragDrop(ezDragDrop, DragDropEffects.Copy);
+            CryptoStorageViewList.DoDragDrop(ezDragDrop, DragDropEffects.Copy);
             // The drag loop takes the mouse up, so the flag is cleared when the drag ends.
             InternalDragDrop = false;
         }
@@ -2525,7 +2525,7 @@ namespace AlreNor
                 parent = parentFolderPath;
                 parentFolderPath = parentFolderPath + "\\" + dataObjItem.HashName;
 
-                GetSeletectItemsList(parentFolderPath, parent, ref selectedList);
+                GetSelectedItemsList(parentFolderPath, parent, ref selectedList);
             }
 
             if (selectedList.Count == 0)
@@ -2574,7 +2574,7 @@ namespace AlreNor
         /// </summary>
         private void uncheckListViewMenu()
         {
-            thumbsnailsToolStripMenuItem.Checked = false;
+            thumbnailsToolStripMenuItem.Checked = false;
             iconsToolStripMenuItem.Checked = false;
             listToolStripMenuItem.Checked = false;
             detailsToolStripMenuItem.Checked = false;
@@ -2590,10 +2590,10 @@ namespace AlreNor
         {
             uncheckListViewMenu();
 
-            switch (CryptoStoregeViewList.View)
+            switch (CryptoStorageViewList.View)
             {
                 case View.LargeIcon:
-                    thumbsnailsToolStripMenuItem.Checked = true;
+                    thumbnailsToolStripMenuItem.Checked = true;
                     break;
                 case View.List:
                     listToolStripMenuItem.Checked = true;
@@ -2646,7 +2646,7 @@ namespace AlreNor
             this.UncheckMainMenuViewItems();
             MainMenuViewThumbnailsItem.Checked = true;
 
-            CryptoStoregeViewList.View = View.LargeIcon;
+            CryptoStorageViewList.View = View.LargeIcon;
             RefreshCryptoView();
         }
 

@@ -782,18 +782,18 @@ namespace EZCrypto
         public static MemoryStream GZipCompressFileToMemory(string srcPath)
         {
             MemoryStream memory = new MemoryStream();
-            FileStream sourseFileStream = null;
+            FileStream sourceFileStream = null;
 
             try
             {
-                sourseFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
+                sourceFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
 
                 using (GZipStream compressionStream = new GZipStream(memory, CompressionMode.Compress, true))
                 {
                     byte[] buffer = new byte[4096];
                     int read;
 
-                    while ((read = sourseFileStream.Read(buffer, 0, buffer.Length)) != 0)
+                    while ((read = sourceFileStream.Read(buffer, 0, buffer.Length)) != 0)
                     {
                         compressionStream.Write(buffer, 0, read);
                     }
@@ -805,10 +805,10 @@ namespace EZCrypto
                 memory = null;
             }
 
-            if (sourseFileStream != null)
+            if (sourceFileStream != null)
             {
-                sourseFileStream.Close();
-                sourseFileStream.Dispose();
+                sourceFileStream.Close();
+                sourceFileStream.Dispose();
             }
 
             return memory;
@@ -823,11 +823,11 @@ namespace EZCrypto
         {
             bool success = true;
 
-            FileStream sourseFileStream = null;
+            FileStream sourceFileStream = null;
 
             try
             {
-                sourseFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
+                sourceFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
 
                 using (FileStream destinationFileStream = File.Create(dstPath))
                 {
@@ -836,7 +836,7 @@ namespace EZCrypto
                         byte[] buffer = new byte[4096];
                         int read;
 
-                        while ((read = sourseFileStream.Read(buffer, 0, buffer.Length)) != 0)
+                        while ((read = sourceFileStream.Read(buffer, 0, buffer.Length)) != 0)
                         {
                             compressionStream.Write(buffer, 0, read);
                         }
@@ -849,10 +849,10 @@ namespace EZCrypto
             }
             finally
             {
-                if (sourseFileStream != null)
+                if (sourceFileStream != null)
                 {
-                    sourseFileStream.Close();
-                    sourseFileStream.Dispose();
+                    sourceFileStream.Close();
+                    sourceFileStream.Dispose();
                 }
             }
 
@@ -868,15 +868,15 @@ namespace EZCrypto
         {
             bool success = true;
 
-            FileStream sourseFileStream = null;
+            FileStream sourceFileStream = null;
 
             try
             {
-                sourseFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
+                sourceFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
 
                 using (FileStream decompressedFileStream = File.Create(dstPath))
                 {
-                    using (GZipStream decompressionStream = new GZipStream(sourseFileStream, CompressionMode.Decompress))
+                    using (GZipStream decompressionStream = new GZipStream(sourceFileStream, CompressionMode.Decompress))
                     {
                         byte[] buffer = new byte[4096];
                         int read;
@@ -894,10 +894,10 @@ namespace EZCrypto
             }
             finally
             {
-                if (sourseFileStream != null)
+                if (sourceFileStream != null)
                 {
-                    sourseFileStream.Close();
-                    sourseFileStream.Dispose();
+                    sourceFileStream.Close();
+                    sourceFileStream.Dispose();
                 }
             }
 

@@ -114,13 +114,13 @@ namespace EZCrypto
         public static MemoryStream DecryptFileToMemoryStream(string srcPath, string password)
         {
             MemoryStream memory = new MemoryStream();
-            FileStream sourseFileStream = null;
+            FileStream sourceFileStream = null;
 
             try
             {
-                sourseFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
-                byte[] bytes = new byte[sourseFileStream.Length];
-                sourseFileStream.Read(bytes, 0, bytes.Length);
+                sourceFileStream = new FileStream(srcPath, FileMode.Open, FileAccess.Read);
+                byte[] bytes = new byte[sourceFileStream.Length];
+                sourceFileStream.Read(bytes, 0, bytes.Length);
 
                 RijndaelCrypto r = new RijndaelCrypto();
                 bytes = r.Decrypt(bytes, EZCryptoAPI.StringToByte(password));
@@ -134,9 +134,9 @@ namespace EZCrypto
             }
             finally
             {
-                if (sourseFileStream != null)
+                if (sourceFileStream != null)
                 {
-                    sourseFileStream.Close();
+                    sourceFileStream.Close();
                 }
             }
 

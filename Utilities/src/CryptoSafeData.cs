@@ -12,7 +12,7 @@ namespace Utilities
 {
 	public class CryptoSafeData
 	{
-		public string LoadedFileVirsion = "2.0";
+		public string LoadedFileVersion = "2.0";
 
 		public bool CryptoStorageDataSetChanged = false;
 		public const string Directory_Table = "Directory_Table";
@@ -776,14 +776,14 @@ namespace Utilities
 					, EZCryptoAPI.StringToByte(sTemp));
 				LastHintSet = EZCryptoAPI.ByteToString(btHints);
 
-				LoadedFileVirsion = "1.1";
+				LoadedFileVersion = "1.1";
 
 				if (dtTemp.Columns.Contains(Field_File_Version))
 				{
 					sTemp = (string)dr[Field_File_Version];
 					btHints = EZCryptoAPI.Base64Decode(sTemp);
 					sTemp = EZCryptoAPI.ByteToString(btHints);
-					LoadedFileVirsion = ((sTemp == null || sTemp == string.Empty)? File_Version: sTemp);
+					LoadedFileVersion = ((sTemp == null || sTemp == string.Empty)? File_Version: sTemp);
 				}
 
 				sTemp = (string)dr[Field_Admin];
@@ -1048,7 +1048,7 @@ namespace Utilities
 		public void GetCurrentOptions(
 			out bool enableadmin
 			, out string adminpassword
-			, out bool displayprayicon
+			, out bool displaytrayicon
 			, out bool hotkeyalt
 			, out bool hotkeyctrl
 			, out bool hotkeyshift
@@ -1057,7 +1057,7 @@ namespace Utilities
 		{
 			enableadmin = false;
 			adminpassword = "";
-			displayprayicon = true;
+			displaytrayicon = true;
 			hotkeyalt = false;
 			hotkeyctrl = true;
 			hotkeyshift = false;
@@ -1071,7 +1071,7 @@ namespace Utilities
 			DataRow dr = CurrentDataSet.Tables[Options_Table].Rows[0];
 			enableadmin = ((string)dr[Field_EnableAdmin] == "1" ? true : false);
 			adminpassword = (string)dr[Field_AdminPassword];
-			displayprayicon = ((string)dr[Field_DisplayTrayIcon] == "1" ? true : false);
+			displaytrayicon = ((string)dr[Field_DisplayTrayIcon] == "1" ? true : false);
 			hotkeyalt = ((string)dr[Field_HotKeyAlt] == "1" ? true : false);
 			hotkeyctrl = ((string)dr[Field_HotKeyCrl] == "1" ? true : false);
 			hotkeyshift = ((string)dr[Field_HotKeyShift] == "1" ? true : false);

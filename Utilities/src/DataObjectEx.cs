@@ -159,7 +159,7 @@ namespace Utilities
         /// Reads one descriptor in the field order of FILEDESCRIPTOR and assumes the stream is
         /// already positioned at its start. sizel and pointl are skipped rather than stored.
         /// </summary>
-        public static FILEDESCRIPTOR RetrieveFileDescryptor(MemoryStream stream)
+        public static FILEDESCRIPTOR RetrieveFileDescriptor(MemoryStream stream)
         {
             FILEDESCRIPTOR fd = new FILEDESCRIPTOR();
             try

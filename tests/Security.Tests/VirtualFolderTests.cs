@@ -27,7 +27,7 @@ namespace Security.Tests
             folder = (VirtualFolder)CallStatic(SafeTests.Program, "CreateVirtualFolder", safe, new MultiLanguage(), safePath);
             folder.Show();
             folder.RefreshCryptoView();
-            list = Get<ListView>(folder, "CryptoStoregeViewList");
+            list = Get<ListView>(folder, "CryptoStorageViewList");
 
             source = TempDir();
             File.WriteAllText(Path.Combine(source, "a.txt"), new string('a', 1500));
@@ -55,7 +55,7 @@ namespace Security.Tests
         {
             Point p = target == null ? new Point(list.Width - 10, list.Height - 10) : target.Bounds.Location + new Size(5, 5);
             p = list.PointToScreen(p);
-            Call(folder, "listView1_DragDrop", list, new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+            Call(folder, "CryptoStorageViewList_DragDrop", list, new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy));
         }
 
         /// <summary>Drops tree, which holds sub\x.txt.</summary>
@@ -136,7 +136,7 @@ namespace Security.Tests
         public void DoubleClickEntersAFolderAndUpReturns()
         {
             Select("docs");
-            Call(folder, "CryptoStoregeViewList_DoubleClick", list, EventArgs.Empty);
+            Call(folder, "CryptoStorageViewList_DoubleClick", list, EventArgs.Empty);
             Assert.Equal("docs", Get<ToolStripTextBox>(folder, "MainMenuPathText").Text);
             Assert.True(Get<ToolStripMenuItem>(folder, "MainMenuViewUpItem").Enabled);
             Assert.Equal(new[] { "b.txt;1 KB;" }, Rows());
@@ -158,7 +158,7 @@ namespace Security.Tests
             DataObjectEx.DataObjectItem item = Tag("c.txt");
             string temp = Path.Combine(folder.ezCryptoTempFolderPath, item.HashName + ".txt");
             // Mono cannot shell-open a document, so the launch after decrypting fails here.
-            Assert.ThrowsAny<Exception>(() => Call(folder, "CryptoStoregeViewList_DoubleClick", list, EventArgs.Empty));
+            Assert.ThrowsAny<Exception>(() => Call(folder, "CryptoStorageViewList_DoubleClick", list, EventArgs.Empty));
             Assert.Equal("c", File.ReadAllText(temp));
 
             Process process = new Process();
@@ -180,10 +180,10 @@ namespace Security.Tests
         public void RenameTakesANewNameAndRefusesOneInUse()
         {
             Func<string> asked = Answer("Button1");
-            Call(folder, "CryptoStoregeViewList_AfterLabelEdit", list, new LabelEditEventArgs(Item("c.txt").Index, "A.TXT"));
+            Call(folder, "CryptoStorageViewList_AfterLabelEdit", list, new LabelEditEventArgs(Item("c.txt").Index, "A.TXT"));
             Assert.StartsWith("Error: a file with the name you specified already exists.", asked());
 
-            Call(folder, "CryptoStoregeViewList_AfterLabelEdit", list, new LabelEditEventArgs(Item("c.txt").Index, "New.txt"));
+            Call(folder, "CryptoStorageViewList_AfterLabelEdit", list, new LabelEditEventArgs(Item("c.txt").Index, "New.txt"));
             folder.RefreshCryptoView();
             Assert.Equal(new[] { "a.txt;2 KB;", "docs;;File Folder", "new.txt;1 KB;" }, Rows());
             Assert.Equal("c", Stored("new.txt"));
@@ -231,7 +231,7 @@ namespace Security.Tests
             Drop((DataObjectEx)Call(folder, "GetSelectedItemsDataObject"), Item("docs"));
 
             Select("docs");
-            Call(folder, "CryptoStoregeViewList_DoubleClick", list, EventArgs.Empty);
+            Call(folder, "CryptoStorageViewList_DoubleClick", list, EventArgs.Empty);
             Assert.Equal(new[] { "a.txt;2 KB;", "b.txt;1 KB;", "Copy of a.txt;2 KB;", "tree;;File Folder" }, Rows());
             Assert.Equal(new string('a', 1500), Stored("Copy of a.txt"));
         }
@@ -246,7 +246,7 @@ namespace Security.Tests
             byte[] count = new byte[4];
             descriptors.Read(count, 0, 4);
             Assert.Equal(1, BitConverter.ToInt32(count, 0));
-            DataObjectEx.FILEDESCRIPTOR fd = DataObjectEx.RetrieveFileDescryptor(descriptors);
+            DataObjectEx.FILEDESCRIPTOR fd = DataObjectEx.RetrieveFileDescriptor(descriptors);
             Assert.Equal("a.txt", fd.cFileName);
             Assert.Equal(1500u, fd.nFileSizeLow);
             Assert.Equal(VirtualFolder.FILE_ATTRIBUTE_NORMAL, fd.dwFileAttributes);
@@ -258,8 +258,8 @@ namespace Security.Tests
             Item("c.txt").Selected = true;
             descriptors = (MemoryStream)((DataObjectEx)Call(folder, "GetSelectedItemsDataObject")).GetData("FileGroupDescriptorW");
             descriptors.Position = 4;
-            string first = DataObjectEx.RetrieveFileDescryptor(descriptors).cFileName;
-            Assert.Equal(new[] { "a.txt", "c.txt" }, new[] { first, DataObjectEx.RetrieveFileDescryptor(descriptors).cFileName }.OrderBy(n => n));
+            string first = DataObjectEx.RetrieveFileDescriptor(descriptors).cFileName;
+            Assert.Equal(new[] { "a.txt", "c.txt" }, new[] { first, DataObjectEx.RetrieveFileDescriptor(descriptors).cFileName }.OrderBy(n => n));
         }
 
         [Fact]
@@ -309,7 +309,7 @@ namespace Security.Tests
             Assert.Equal(new[] { "a.txt;2 KB;", "c.txt;1 KB;", "docs;;File Folder" }, Rows());
 
             Select("docs");
-            Call(folder, "CryptoStoregeViewList_DoubleClick", list, EventArgs.Empty);
+            Call(folder, "CryptoStorageViewList_DoubleClick", list, EventArgs.Empty);
             Assert.Equal(new[] { "b.txt;1 KB;", "d.txt;1 KB;" }, Rows());
             Assert.Equal("d", Stored("d.txt"));
         }
