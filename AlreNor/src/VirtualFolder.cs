@@ -810,7 +810,7 @@ namespace AlreNor
             // This walks the whole storage from the root, skipping the internal temp and icons
             // folders, and returns every folder and file as one flat list.
             ArrayList itemLists = new ArrayList();
-            string parentFolderPath = ezCryptoStorageDirPath; ;
+            string parentFolderPath = ezCryptoStorageDirPath;
             string fileName = "";
             int index = 0;
             
@@ -833,13 +833,6 @@ namespace AlreNor
             string[] files = Directory.GetFiles(parentFolderPath);
             foreach (string file in files)
             {
-                fileName = file;
-                index = file.LastIndexOfAny(new char[] { '\\', '/' });
-                if (index >= 0)
-                {
-                    fileName = file.Substring(index + 1);
-                }
-
                 GetSelectedItemsList(file, "", ref itemLists);
             }
 
@@ -1099,7 +1092,7 @@ namespace AlreNor
                         // The index is read before Add, so it equals the position the icon takes
                         // in the list. Index 0 is the folder icon loaded at form load, so the
                         // first extension cached gets index 1.
-                        SmallIconCacheMap[ikey] = (int)CryptoStorageViewList.SmallImageList.Images.Count;
+                        SmallIconCacheMap[ikey] = CryptoStorageViewList.SmallImageList.Images.Count;
                         CryptoStorageViewList.SmallImageList.Images.Add(fileIcon); //Add the next index
                     }
                 }
@@ -1111,7 +1104,7 @@ namespace AlreNor
                     if (shResult != 0)
                     {
                         fileIcon = System.Drawing.Icon.FromHandle(shfi.hIcon);
-                        LargeIconCacheMap[ikey] = (int)CryptoStorageViewList.LargeImageList.Images.Count;
+                        LargeIconCacheMap[ikey] = CryptoStorageViewList.LargeImageList.Images.Count;
                         CryptoStorageViewList.LargeImageList.Images.Add(fileIcon); //Add the next index
                     }
                 }
@@ -1160,9 +1153,9 @@ namespace AlreNor
                 Icon fileIcon = new Icon(ms);
                 // The same icon goes into both lists so both the small and the large views can
                 // show it.
-                LargeIconCacheMap[fileext] = (int)CryptoStorageViewList.LargeImageList.Images.Count;
+                LargeIconCacheMap[fileext] = CryptoStorageViewList.LargeImageList.Images.Count;
                 CryptoStorageViewList.LargeImageList.Images.Add(fileIcon); //Add the next index
-                SmallIconCacheMap[fileext] = (int)CryptoStorageViewList.SmallImageList.Images.Count;
+                SmallIconCacheMap[fileext] = CryptoStorageViewList.SmallImageList.Images.Count;
                 CryptoStorageViewList.SmallImageList.Images.Add(fileIcon); //Add the next index
             }
 
@@ -1426,9 +1419,9 @@ namespace AlreNor
                         iconForFile.Save(ms);
                         mCryptoSafe.EncryptExecIconToDisk(ms, ezCryptoExecIconsFolderPath + "\\" + filename);
                     }
-                    LargeIconCacheMap[ikey] = (int)CryptoStorageViewList.LargeImageList.Images.Count;
+                    LargeIconCacheMap[ikey] = CryptoStorageViewList.LargeImageList.Images.Count;
                     CryptoStorageViewList.LargeImageList.Images.Add(iconForFile); //Add the next index
-                    SmallIconCacheMap[ikey] = (int)CryptoStorageViewList.SmallImageList.Images.Count;
+                    SmallIconCacheMap[ikey] = CryptoStorageViewList.SmallImageList.Images.Count;
                     CryptoStorageViewList.SmallImageList.Images.Add(iconForFile); //Add the next index
                 }
 
@@ -1484,7 +1477,7 @@ namespace AlreNor
                 string[] filePaths = (string[])e.Data.GetData(DataFormats.FileDrop);
                 AddFiles(filePaths, parent, e.Effect);
             }
-            else if (e.Data.GetDataPresent("CryptoSafeDataObjectItem"))
+            else if (e.Data.GetDataPresent(DataObjectEx.PrivateClipboardFormat))
             {
                 // An internal drop carries its items in SelectedDataObjectItems, which was filled
                 // when the drag started. The data object is checked only for the descriptor
@@ -1750,7 +1743,7 @@ namespace AlreNor
                     e.Effect = DragDropEffects.Move;
                 }
             }
-            else if (e.Data.GetDataPresent("CryptoSafeDataObjectItem"))
+            else if (e.Data.GetDataPresent(DataObjectEx.PrivateClipboardFormat))
             {
             }
             else
@@ -2076,7 +2069,7 @@ namespace AlreNor
                 string[] filePaths = (string[])itemDataObject.GetData(DataFormats.FileDrop);
                 AddFiles(filePaths, parent, DragDropEffects.None);
             }
-            else if (itemDataObject.GetDataPresent("CryptoSafeDataObjectItem"))
+            else if (itemDataObject.GetDataPresent(DataObjectEx.PrivateClipboardFormat))
             {
                 MemoryStream ms = (MemoryStream)itemDataObject.GetData("FileGroupDescriptorW");
                 if (ms == null)
@@ -2397,11 +2390,11 @@ namespace AlreNor
 
             ezDragDrop = new DataObjectEx(SelectedDataObjectItems, mCryptoSafe);
 
-            // These format names are announced on the data object. "CryptoSafeDataObjectItem"
+            // These format names are announced on the data object. PrivateClipboardFormat
             // marks an internal source for drop and paste, while "FileGroupDescriptorW",
             // "FileContents" and "Performed DropEffect" are the shell's names for virtual file
             // transfers.
-            ezDragDrop.SetData("CryptoSafeDataObjectItem", null);
+            ezDragDrop.SetData(DataObjectEx.PrivateClipboardFormat, null);
             ezDragDrop.SetData("FileGroupDescriptorW", null);
             ezDragDrop.SetData("FileContents", null);
             ezDragDrop.SetData("Performed DropEffect", null);
@@ -2541,7 +2534,7 @@ namespace AlreNor
 
             DataObjectEx ezDragDrop = new DataObjectEx(SelectedDataObjectItems, mCryptoSafe);
 
-            ezDragDrop.SetData("CryptoSafeDataObjectItem", null);
+            ezDragDrop.SetData(DataObjectEx.PrivateClipboardFormat, null);
             ezDragDrop.SetData("FileGroupDescriptorW", null);
             ezDragDrop.SetData("FileContents", null);
             ezDragDrop.SetData("Performed DropEffect", null);

@@ -217,9 +217,9 @@ namespace Utilities
 			dt.Rows.Add(dr);
 
 			dr[Field_UniqueHash] = lvitag.HashName;
-			dr[Field_FileName] = EZCryptoAPI.Base64Encode((string)(lvitag.FileName));
+			dr[Field_FileName] = EZCryptoAPI.Base64Encode(lvitag.FileName);
 			dr[Field_FileSize] = lvitag.FileSize.ToString();
-			dr[Field_WriteTime] = EZCryptoAPI.Base64Encode((string)(lvitag.WriteTime).ToString());
+			dr[Field_WriteTime] = EZCryptoAPI.Base64Encode(lvitag.WriteTime.ToString());
 
 			CryptoStorageDataSetChanged = true;
 			return;
@@ -340,7 +340,7 @@ namespace Utilities
 				btTemp = rc.Decrypt(btTemp, EZCryptoAPI.StringToByte(key));
 
 				sXml = EZCryptoAPI.ByteToString(btTemp);
-				TextReader tr = (TextReader) new StringReader(sXml);
+				TextReader tr = new StringReader(sXml);
 
 				mCryptoStorageDataSet = GetCryptoStorageDataset();
 				mCryptoStorageDataSet.ReadXml(tr);
@@ -638,7 +638,7 @@ namespace Utilities
 				{
 					return;
 				}
-				iHintSelection = (int)(btData[i] % iHintsCount);
+				iHintSelection = btData[i] % iHintsCount;
 				stemp = (string)(arHints[iHintSelection]);
 				if (!arLastHints.Contains(stemp))
 				{
@@ -657,7 +657,7 @@ namespace Utilities
 		{
 			hints = "";
 			hintspasswords = "";
-			string sFind = "Hint<> ''";
+			string sFind = Field_Hint + "<> ''";
 
 			DataRow[] drFound = CurrentDataSet.Tables[Hints_Table].Select(sFind);
 
@@ -820,7 +820,7 @@ namespace Utilities
 
 				sTemp = EZCryptoAPI.ByteToString(btXml);
 
-				TextReader tr = (TextReader) new StringReader(sTemp);
+				TextReader tr = new StringReader(sTemp);
 
 				mCurrentDataSet = new DataSet();
 				mCurrentDataSet.ReadXml(tr);
@@ -915,7 +915,6 @@ namespace Utilities
 			}
 
 			string hash = "";
-			string tempkey = "";
 
 			DataRow dr = null;
 
@@ -924,7 +923,6 @@ namespace Utilities
 				dr = drFound[i];
 
 				hash = (string)dr[Field_Hint];
-				tempkey = (string)dr[Field_HintKey];
 				hintsList.Add(hash);
 			}
 		}

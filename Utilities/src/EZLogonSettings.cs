@@ -130,8 +130,8 @@ namespace Utilities
                     r = dt.Rows[0];
                     r[Field_AllowShutdown] = (value==true?"1":"0");
                 }
-                catch (System.Exception ex)
-                { string errmsg = ex.Message; }
+                catch (System.Exception)
+                { }
             }
         }
 
@@ -245,9 +245,8 @@ namespace Utilities
                 { regParent = labregKey.CreateSubKey("ZenroLiaLogon"); }
                 regParent.SetValue("default", _RegistryEntry);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                _RegistryEntry = ex.Message;
                 bResult = false;
             }
 

@@ -112,7 +112,7 @@ namespace Utilities
             dt = LanguageDataSet.Tables[MultiLanguage_Table];
             // A key and language code pair identifies one entry; if duplicates exist, only the
             // first match is updated.
-            string strFilter = "Text_Key='" + EscapeFilterValue(key) + "' AND Language_Code='" + EscapeFilterValue(lancode) + "'";
+            string strFilter = Field_Text_Key + "='" + EscapeFilterValue(key) + "' AND " + Field_Language_Code + "='" + EscapeFilterValue(lancode) + "'";
             DataRow[] rr = dt.Select(strFilter);
             if ((rr==null)||(rr.Length==0))
             {
@@ -141,7 +141,7 @@ namespace Utilities
                    (LanguageDataSet.Tables[MultiLanguage_Table].Rows.Count == 0))
                { return result; }
 
-               string strFilter = "Text_Key='" + EscapeFilterValue(key) + "' AND Language_Code='" + EscapeFilterValue(language) + "'";
+               string strFilter = Field_Text_Key + "='" + EscapeFilterValue(key) + "' AND " + Field_Language_Code + "='" + EscapeFilterValue(language) + "'";
                DataRow[] rr = LanguageDataSet.Tables[MultiLanguage_Table].Select(strFilter);
 
                if ((rr == null) || (rr.Length == 0))
