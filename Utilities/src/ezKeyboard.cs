@@ -634,32 +634,32 @@ namespace Utilities
         private void KeyboardButton_MouseLeave(object sender, EventArgs e)
         {
             // Restore color
-            var newButton2 = (System.Windows.Forms.Button)sender;
+            var ThisButton = (System.Windows.Forms.Button)sender;
             // The button returns to the normal color first. Active modifier keys are then
             // repainted red, because this handler also runs for LOCK and SHIFT themselves.
-            newButton2.BackColor = Color.PapayaWhip;
+            ThisButton.BackColor = Color.PapayaWhip;
 
             // Restore lock key color
             if (CapsLockOn == true)
             {
                 // Throws if there is no "LOCK" entry. Load always creates one from KeyRectMap.
-                newButton2 = (System.Windows.Forms.Button)KeyButtonMap["LOCK"];
-                newButton2.BackColor = Color.Red;
+                ThisButton = (System.Windows.Forms.Button)KeyButtonMap["LOCK"];
+                ThisButton.BackColor = Color.Red;
             }
 
             // Restore shift key color
             if (ShiftOn == true)
             {
-                newButton2 = (System.Windows.Forms.Button)KeyButtonMap["SHIFT"];
-                newButton2.BackColor = Color.Red;
+                ThisButton = (System.Windows.Forms.Button)KeyButtonMap["SHIFT"];
+                ThisButton.BackColor = Color.Red;
             }
         }
 
         // KeyboardButton_MouseEnter
         private void KeyboardButton_MouseEnter(object sender, EventArgs e)
         {
-            var newButton2 = (System.Windows.Forms.Button)sender;
-            newButton2.BackColor = Color.SpringGreen;
+            var ThisButton = (System.Windows.Forms.Button)sender;
+            ThisButton.BackColor = Color.SpringGreen;
         }
 
         #endregion Form events
